@@ -162,6 +162,7 @@ namespace Scripts.MindMap
                 // A failure to start the job is reported through the same error path as a failed
                 // job.
                 importMindJobData.Error = e.ToString();
+                importMindJobData.IsFailed = true;
             }
             
             while (!importMindJobData.IsCompleted && !importMindJobData.IsFailed)

@@ -624,7 +624,7 @@ namespace Scripts.MindMap
                 return;
             }
 
-            jobData.Progress = 0.8f;
+            jobData.Progress = 0.08f;
 
             jobData.OriginalFormat = serializer.SupportedFileFormat;
 

@@ -85,6 +85,14 @@ namespace Scripts.Utils
             Register<BackgroundImagesManager>();
             // Created here rather than found in the scene, and keyed by its runtime type.
             Register(new UserConsentManager());
+            // Every IService component of the scene, inactive ones too, under its ServiceType.
+            foreach (var behaviour in FindObjectsOfType<MonoBehaviour>(true))
+            {
+                if (behaviour is IService service)
+                {
+                    Register(service.ServiceType, behaviour);
+                }
+            }
 
             // in Unity Editor you need to manually add it in inspector
             foreach (var scriptableObject in _scriptableObjects)

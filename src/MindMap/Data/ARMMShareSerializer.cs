@@ -136,6 +136,8 @@ namespace Scripts.MindMap.Data
                     Writer.WriteEndElement();
                 }
             }
+
+            _imagesToSave.Clear();
         }
 
         protected override CroppedImageData ReadImageData()

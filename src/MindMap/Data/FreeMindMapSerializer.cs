@@ -498,12 +498,21 @@ namespace Scripts.MindMap.Data
 
 		private ArrowLink ReadArrowLink()
 		{
-			return null;
+			return new ArrowLink
+			{
+				Destination = DeserializeStringAttribute(DESTINATION_ATTRIBUTE),
+				Id = DeserializeStringAttribute(ID_ATTRIBUTE),
+				Source = DeserializeStringAttribute(SOURCE_ATTRIBUTE)
+			};
 		}
 
 		private LinkTarget ReadLinkTarget()
 		{
-			return null;
+			return new LinkTarget
+			{
+				destination = DeserializeStringAttribute(DESTINATION_ATTRIBUTE),
+				source = DeserializeStringAttribute(SOURCE_ATTRIBUTE)
+			};
 		}
 
 		#endregion

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Scripts.Interface.NodeStates;
 using Scripts.Utils;
 using UnityEngine;
 

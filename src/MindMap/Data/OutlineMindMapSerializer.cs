@@ -3,9 +3,7 @@ using System.Text;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using Scripts.Localization;
-using Scripts.MindMap.Assets.Scripts.MindMap.Data;
 using Scripts.MindMap.Resources;
-using Scripts.MindMap.Views;
 using Scripts.UI;
 using Scripts.UI.Popups;
 using Scripts.Utils;
@@ -136,9 +134,7 @@ namespace Scripts.MindMap.Data
             // The template is unpacked into a fixed cache folder, so two exports running at once
             // would overwrite each other's files.
             var unzippedFolder = FileUtils.GetCacheDataPath() + "/unzippedTemplate";
-            // The mixed separators are kept as written; the File.Exists check below fails the job
-            // if the path does not resolve on the running platform.
-            var documentXmlPath = unzippedFolder + @"/word\document.xml";
+            var documentXmlPath = unzippedFolder + "/word/document.xml";
 
             // Any leftover from an earlier export is removed first, so the zip holds only the
             // template files plus the rewritten document.
@@ -170,10 +166,11 @@ namespace Scripts.MindMap.Data
             // Its original body never reaches the output.
             using (var fileStream = new System.IO.FileStream(documentXmlPath, System.IO.FileMode.Truncate))
             {
-                // The settings are left at their defaults, so the writer begins with an XML
-                // declaration before the root element.
-                using (var writer = System.Xml.XmlWriter.Create(fileStream))
+                // Namespace checks are off so the prefixed names below are written as given; the
+                // writer begins with an XML declaration before the root element.
+                using (var writer = new XmlTextWriter(fileStream, new UTF8Encoding(false)) { Namespaces = false })
                 {
+                    writer.WriteStartDocument();
                     // The root is built by hand, so every prefix used below (w, and those named in
                     // mc:Ignorable) must be declared in _documentTagAttributes.
                     writer.WriteStartElement(ElementDocument);

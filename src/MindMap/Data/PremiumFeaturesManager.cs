@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Analytics.CustomEvents;
 using Scripts.CalsaTo.Billing;
 using Scripts.Localization;
 using Scripts.Native;
@@ -61,7 +60,7 @@ namespace Scripts.MindMap.Data
 
         public event Action<PremiumFeaturesPack> OnPremiumPackPurchased;
 
-        public IObservable<float> TemporaryPremiumGrantedObservable => _temporaryPremiumGrantedSubject;
+        public UniRx.IObservable<float> TemporaryPremiumGrantedObservable => _temporaryPremiumGrantedSubject;
 
         public ReactiveProperty<bool> IsVideoAdAvailable { get; private set; }
 
@@ -174,7 +173,7 @@ namespace Scripts.MindMap.Data
         /// Every call adds one more subscription to the shared subject, so earlier callers also
         /// receive later results.
         /// </summary>
-        public IObservable<bool> WatchRewardedAdToUnlockPremium()
+        public UniRx.IObservable<bool> WatchRewardedAdToUnlockPremium()
         {
             _adMobManager.ShowRewardedAd(_unlockPremiumRewardedAdUnitData.AdUnitData.Id)
                 .Subscribe(r =>

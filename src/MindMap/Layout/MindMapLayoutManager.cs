@@ -410,11 +410,11 @@ namespace Scripts.MindMap.Layout
             _visualsManager.DeleteArrow(arrowLink);
             // When the two nodes are also parent and child, the ordinary tree link between them is
             // added again once the arrow is gone.
-            if (from.Parent.ID == to.ID)
+            if (from.Parent != null && from.Parent.ID == to.ID)
             {
                 _visualsManager.AddLink(to, from);
             }
-            else if (to.Parent.ID == from.ID)
+            else if (to.Parent != null && to.Parent.ID == from.ID)
             {
                 _visualsManager.AddLink(from, to);
             }

@@ -1,6 +1,5 @@
 using Scripts.MindMap;
 using Scripts.MindMap.Input;
-using Scripts.UI.Pages;
 using Scripts.Utils;
 using UnityEngine;
 

@@ -121,7 +121,7 @@ namespace Scripts.UI.Menus
         public void OnRemoveAllArrows()
         {
             string confirmationMessage = _localizationManager.GetFormattedString("remove_all_arrows_confirm_message", _selectNodeTool.SelectedNode.Text);
-            YesNoPopup popup = new YesNoPopup(OnRemoveAllArrowsConfirmed, message: confirmationMessage);
+            YesNoPopup popup = new YesNoPopup(OnRemoveAllArrowsConfirmed, null, message: confirmationMessage);
             _popupsManager.RequestShowPopup(popup);
         }
 

@@ -11,12 +11,12 @@ namespace Scripts.UI.Menus
     public class LinkToNodeMenu : LinkNodesMenuBase
     {
         private UIConfig _uiConfig;
-        private Localization.LocalizationManager _localizationManager;
+        private Scripts.Localization.LocalizationManager _localizationManager;
 
         public LinkToNodeMenu( LayoutNode node )
                 : base( node )
         {
-            _localizationManager = ServiceLocator.Resolve<Localization.LocalizationManager>();
+            _localizationManager = ServiceLocator.Resolve<Scripts.Localization.LocalizationManager>();
             _uiConfig = ServiceLocator.Resolve<UIConfig>();
         }
 

@@ -97,7 +97,7 @@ namespace Scripts.UI.Menus
 
 		public void OnDeleteMap(MindMapFileInfo fileInfo)
 		{
-			var popup = new YesNoPopup(() => OnDeleteMapConfirmed(fileInfo), message: _localizationManager.GetFormattedString("delete_mind_map_confirm_message", fileInfo.Name));
+			var popup = new YesNoPopup(() => OnDeleteMapConfirmed(fileInfo), null, message: _localizationManager.GetFormattedString("delete_mind_map_confirm_message", fileInfo.Name));
 			_popupsManager.RequestShowPopup(popup);
 		}
 

@@ -23,7 +23,7 @@ namespace Scripts.UI.Menus
             // Both panels are hidden first so that only the panel picked below ends up visible.
             LandscapeMenuPanel.Hide();
             PortraitMenuPanel.Hide();
-            SelectPanelBasedOnOrientation(Input.deviceOrientation);
+            SelectPanelBasedOnOrientation(UnityEngine.Input.deviceOrientation);
         }
 
         public override void OnResolutionChanged(Vector2 newResolution)

@@ -26,11 +26,11 @@ namespace Scripts.UI.Menus
 
         private MindMapShareSettings shareSettings;
 
-        private Localization.LocalizationManager _localizationManager;
+        private Scripts.Localization.LocalizationManager _localizationManager;
         
         protected void Awake()
         {
-            _localizationManager = ServiceLocator.Resolve<Localization.LocalizationManager>();
+            _localizationManager = ServiceLocator.Resolve<Scripts.Localization.LocalizationManager>();
         }
 
         protected void OnDestroy()

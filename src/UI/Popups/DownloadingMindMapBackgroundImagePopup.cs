@@ -46,7 +46,7 @@ namespace Scripts.UI.Popups
 		{
 			// Retry replaces the request with a new import of the same URL; the view reads only
 			// this property, so it follows the new one.
-			ImportRequest = _importImageManager.RequestUrlImageImport(ImportRequest.Url, requestStatusChanged: null, successCallback: null);
+			ImportRequest = _importImageManager.RequestUrlImageImport(ImportRequest.Url, null, null);
 			_view.RefreshStatus();
 		}
 

@@ -46,7 +46,7 @@ namespace Scripts.UI.Popups
 		public void OnRetryDownloadClicked()
 		{
 			// Retry starts a new import of the same URL and swaps it in for the view to track.
-			ImportRequest = _importImageManager.RequestUrlImageImport(ImportRequest.Url, requestStatusChanged:null, successCallback:null);
+			ImportRequest = _importImageManager.RequestUrlImageImport(ImportRequest.Url, null, null);
 			_view.RefreshStatus();
 		}
 

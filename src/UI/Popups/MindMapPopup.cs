@@ -7,6 +7,7 @@ using Scripts.MindMap.Data;
 using Scripts.MindMap.Layout;
 using Scripts.MindMap.Resources;
 using Scripts.Native;
+using Scripts.UI.Components;
 using Scripts.UI.Menus;
 using Scripts.Utils;
 using Scripts.Utils.ARCore;

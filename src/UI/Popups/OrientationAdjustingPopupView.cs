@@ -25,7 +25,7 @@ namespace Scripts.UI.Popups
             // The orientation argument is not used by the call below, which compares Screen.width
             // and Screen.height. A square screen, where width equals height, gets the portrait
             // panel.
-            SelectPanelBasedOnOrientation(Input.deviceOrientation);
+            SelectPanelBasedOnOrientation(UnityEngine.Input.deviceOrientation);
         }
 
         public override void OnResolutionChanged(Vector2 newResolution)

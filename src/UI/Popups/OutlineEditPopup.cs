@@ -191,9 +191,9 @@ namespace Scripts.UI.Popups
             int layoutIndex = 0;
             _layoutNodes.Clear();
             
-            for (int i = 0; i < _mindMapLayoutManager.RootNodes.Count; i++)
+            foreach (var rootNode in _mindMapLayoutManager.RootNodes)
             {
-                foreach (var node in _mindMapLayoutManager.RootNodes[i])
+                foreach (var node in rootNode)
                 {
                     _layoutIndexByNodeId[node.ID] = layoutIndex++;
                     _layoutNodes.Add(node);

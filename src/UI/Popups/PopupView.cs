@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Scripts.UI.Components;
-using Scripts.UI.Components.Sliders;
 using Scripts.Utils;
 
 namespace Scripts.UI.Popups
@@ -84,7 +83,7 @@ namespace Scripts.UI.Popups
 
         public virtual void UpdateLanguage()
         {
-            var localizationManager = ServiceLocator.Resolve<Localization.LocalizationManager>();
+            var localizationManager = ServiceLocator.Resolve<Scripts.Localization.LocalizationManager>();
             foreach (var staticTextItem in StaticTextItems)
             {
                 staticTextItem.UpdateText(localizationManager);

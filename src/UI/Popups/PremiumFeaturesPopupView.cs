@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Scripts.Localization;
 using Scripts.MindMap.Data;
-using Scripts.UI.Panels;
 using Scripts.UI.Components;
 using Scripts.Utils;
 using TMPro;

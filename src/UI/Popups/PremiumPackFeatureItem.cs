@@ -1,5 +1,4 @@
 using Scripts.UI.Components;
-using Scripts.UI.Panels;
 using Scripts.Utils;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Scripts.UI.Panels;
 
 namespace Scripts.UI.Popups
 {

@@ -1,7 +1,5 @@
 using Scripts.Localization;
 using Scripts.Native;
-using Scripts.UI.Popups.Controllers;
-using Scripts.UI.Popups.Panels;
 using Scripts.Utils;
 
 namespace Scripts.UI.Popups

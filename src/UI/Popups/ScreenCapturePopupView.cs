@@ -1,6 +1,4 @@
 using Scripts.UI.Components;
-using Scripts.UI.Popups.Controllers;
-using Scripts.UI.Popups.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Scripts.MindMap;
 using Scripts.MindMap.Data;
 using Scripts.UI.Menus;
-using Scripts.UI.Menus.Controllers;
-using Scripts.UI.Menus.Panels;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
-using Scripts.Analytics;
 using Scripts.Localization;
 using Scripts.MindMap.Data;
 using Scripts.Native;
-using Scripts.UI.Popups.Controllers;
-using Scripts.UI.Popups.Panels;
 using Scripts.Utils;
 
 namespace Scripts.UI.Popups

@@ -1,5 +1,3 @@
-using Scripts.UI.Popups.Controllers;
-using Scripts.UI.Popups.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
-using Scripts.UI.Popups.Panels;
 using Scripts.UI.Components;
-using Scripts.UI.Popups.Settings;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,4 @@
 using Scripts.UI.Components;
-using Scripts.UI.Localization.Components;
-using Scripts.UI.Popups.Panels;
-using Scripts.UI.Popups.Settings;
 using Scripts.Utils;
 using TMPro;
 using UnityEngine;

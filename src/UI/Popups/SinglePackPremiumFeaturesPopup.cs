@@ -1,8 +1,6 @@
 using System;
 using Scripts.Localization;
 using Scripts.MindMap.Data;
-using Scripts.UI.Popups.Controllers;
-using Scripts.UI.Popups.Panels;
 using Scripts.Utils;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ namespace Scripts.Utils.ImageFiles
     /// </summary>
     public enum HtmlLinkType
     {
+        Unknown,
         ShortcutIcon,
         Icon,
         IconPng,

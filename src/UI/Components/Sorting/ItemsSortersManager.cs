@@ -42,7 +42,7 @@ namespace Scripts.UI.Components.Sorting
             {
                 sorter.Sort(_isSortingAsc);
             }
-            else if(_currentSortingType != ItemsSortingType.None)
+            else if(_currentSortingType != ItemsSortingType.Unsorted)
                 Log.Warning("Can't find sorter of type " + _currentSortingType);
         }
 
@@ -52,7 +52,7 @@ namespace Scripts.UI.Components.Sorting
             {
                 // The warning depends on the current type, not the requested one, so a missing
                 // sorter is silent while no sort is active.
-                if(_currentSortingType != ItemsSortingType.None)
+                if(_currentSortingType != ItemsSortingType.Unsorted)
                     Log.Warning("Can't find sorter of type " + sortingType);
                 return;
             }

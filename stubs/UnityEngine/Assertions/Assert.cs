@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's UnityEngine.Assertions.Assert (stubs/UnityEngine, engine core).
+namespace UnityEngine.Assertions
+{
+    public static class Assert
+    {
+        public static void IsTrue(bool condition, string message = null)
+        {
+            if (!condition)
+            {
+                Debug.LogError("Assertion failed. " + (message ?? "Value was False"));
+            }
+        }
+    }
+}
