@@ -287,7 +287,7 @@ namespace Player
                         UnityEngine.Object.DestroyImmediate(viewObject);
                         continue;
                     }
-                    SceneSettings.AddPlaceholders(viewObject);
+                    SceneSettings.AddPlaceholders(viewObject, type);
                     _created.Add(view);
                     views.Add(view);
                 }

@@ -263,7 +263,8 @@ namespace Player
                     }
                 }
             }
-            if (type.IsAbstract || type.IsInterface || depth >= MaxDepth)
+            type = Concrete(type, ui);
+            if (type == null || depth >= MaxDepth)
             {
                 return null;
             }
@@ -277,6 +278,32 @@ namespace Player
             }
             FillObject(child, depth + 1);
             return component;
+        }
+
+        /// <summary>The class the scene would carry for a reference typed by an abstract engine class.</summary>
+        private static Type Concrete(Type type, bool ui)
+        {
+            if (!type.IsAbstract && !type.IsInterface)
+            {
+                return type;
+            }
+            if (type == typeof(TMPro.TMP_Text))
+            {
+                return ui ? typeof(TMPro.TextMeshProUGUI) : typeof(TMPro.TextMeshPro);
+            }
+            if (type == typeof(Renderer))
+            {
+                return typeof(MeshRenderer);
+            }
+            if (type == typeof(Collider))
+            {
+                return typeof(BoxCollider);
+            }
+            if (type == typeof(UnityEngine.UI.Graphic) || type == typeof(UnityEngine.UI.MaskableGraphic))
+            {
+                return typeof(UnityEngine.UI.Image);
+            }
+            return null;
         }
 
         /// <summary>Missing art is a blank placeholder: one shared blank asset per type.</summary>

@@ -30,8 +30,6 @@ namespace TMPro
             MultiLineNewline
         }
 
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
 
@@ -50,7 +48,6 @@ namespace TMPro
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private bool m_ReadOnly;
         [SerializeField] private bool m_OnFocusSelectAll = true;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
@@ -61,7 +58,6 @@ namespace TMPro
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
 
-        private OnValidateInput _onValidateInput;
         private bool _isFocused;
         private int _caretPosition;
         private int _anchorPosition;
@@ -118,8 +114,6 @@ namespace TMPro
             }
         }
 
-        public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
-
         public bool onFocusSelectAll { get { return m_OnFocusSelectAll; } set { m_OnFocusSelectAll = value; } }
 
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
@@ -129,7 +123,6 @@ namespace TMPro
         public TextSelectionEvent onTextSelection { get { return m_OnTextSelection; } set { m_OnTextSelection = value; } }
         public TextSelectionEvent onEndTextSelection { get { return m_OnEndTextSelection; } set { m_OnEndTextSelection = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public OnValidateInput onValidateInput { get { return _onValidateInput; } set { _onValidateInput = value; } }
 
         public bool isFocused => _isFocused;
 

@@ -556,9 +556,9 @@ namespace Scripts.MindMap.Layout
                 size += layoutSettingsPerBranch.branchDirection.Abs() * layoutSettings.distanceBetweenNodes;
             }
 
-            if (splits.Count == 0 && !isChildOfFolded)
+            if ((splits.Count == 0 || IsFolded) && !isChildOfFolded)
             {
-                // A node with no visible splits is a leaf and takes nodeSize on every axis; inside
+                // A node with no visible splits (none, or folded) is a leaf and takes nodeSize on every axis; inside
                 // a folded branch its size stays zero.
                 size = Vector3.one * layoutSettings.nodeSize;
             }    
