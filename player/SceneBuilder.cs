@@ -144,6 +144,16 @@ namespace Player
                 prefab.layer = LayerMask.NameToLayer("Mind Map Element");
                 prefab.AddComponent<SphereCollider>().radius = 0.5f;
             }
+            var link = prefab.GetComponent<NodeLink>();
+            if (link != null)
+            {
+                // A line faded in and out at both ends: the link moves the two inner alpha keys.
+                var gradient = new Gradient();
+                gradient.SetKeys(new[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) },
+                    new[] { new GradientAlphaKey(0f, 0f), new GradientAlphaKey(1f, 0.25f), new GradientAlphaKey(1f, 0.75f), new GradientAlphaKey(0f, 1f) });
+                link.LinkRenderer.colorGradient = gradient;
+                link.LinkRenderer.widthMultiplier = 0.05f;
+            }
         }
 
         private GameObject Root(string name, bool rectTransform = false)

@@ -91,7 +91,8 @@ namespace Player
             }
         }
 
-        /// <summary>A prefab: an inactive-parented object with its component built and filled like a scene object.</summary>
+        /// <summary>A prefab: an inactive-parented object with its component built and filled like a scene object, then
+        /// given the parts the references do not make.</summary>
         public GameObject Prefab(Type componentType)
         {
             GameObject prefab;
@@ -102,8 +103,8 @@ namespace Player
             prefab = NewObject(componentType.Name, _prefabsRoot, IsUiType(componentType));
             _prefabs[componentType] = prefab;
             prefab.AddComponent(componentType);
-            _prefabSetup(prefab);
             FillObject(prefab, 1);
+            _prefabSetup(prefab);
             return prefab;
         }
 
