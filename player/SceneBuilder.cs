@@ -240,6 +240,8 @@ namespace Player
             {
                 _filler.FillObject(component.gameObject);
             }
+            ConnectVoiceInputs(_loader, _prefabs);
+            SceneSettings.AddTagRows(_loader, _prefabs);
 
             // Scene load: every object is in place and active before the first Awake runs, in scene order.
             _loader.SetActive(true);
@@ -249,6 +251,23 @@ namespace Player
             }
             UnityEngine.Object.DestroyImmediate(_loader);
             return new BuiltScene(_roots.ToArray(), _prefabs, camera, canvas);
+        }
+
+        /// <summary>A voice input button fills the text field of the view that holds it, not the blank one the filler gave it.</summary>
+        private static void ConnectVoiceInputs(params GameObject[] roots)
+        {
+            foreach (var voiceInput in roots.SelectMany(root => root.GetComponentsInChildren<Scripts.UI.Components.VoiceInputButton>(true)))
+            {
+                foreach (MonoBehaviour holder in voiceInput.transform.parent.GetComponents<MonoBehaviour>())
+                {
+                    FieldInfo field = holder.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(f => f.FieldType == typeof(Scripts.CalsaTo.MobileInputKeyboard.InputFieldWithCustomKeyboard));
+                    if (field != null)
+                    {
+                        SceneSettings.Set(voiceInput, "_inputToFill", field.GetValue(holder));
+                    }
+                }
+            }
         }
 
         private static bool IsSceneService(Type type)

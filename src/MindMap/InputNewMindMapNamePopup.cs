@@ -30,9 +30,9 @@ namespace Scripts.MindMap
             if (string.IsNullOrEmpty(newTextValue))
                 return;// Do nothing
 
-            // The popup closes only after the callback has run with a non-empty name.
-            _callbackAction?.Invoke(newTextValue);
+            // The popup closes before the callback runs, as the callback may open another popup.
             view.Close();
+            _callbackAction?.Invoke(newTextValue);
         }
     }
 }

@@ -19,6 +19,8 @@ namespace MindMap.Tests
             Application.temporaryCachePath = Path.Combine(DataFolder, "cache");
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
+            // A device past its first run: the first-time flow (a new map and its tutorial) is done. Its test sets it back to 0.
+            PlayerPrefs.SetInt("FirstTimeFlowTimes", 1);
         }
 
         protected static string MapsFolder => Path.Combine(Application.persistentDataPath, "mindmaps");

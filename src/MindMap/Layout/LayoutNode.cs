@@ -278,8 +278,8 @@ namespace Scripts.MindMap.Layout
             RealLocalPosition = node.RealLocalPosition;
             ShouldChildrenInheritCustomColor = node.ShouldChildrenInheritCustomColor;
 
-            // The splits are rebuilt from copies. The children are then re-parented to this node,
-            // so the source node's children point here afterwards.
+            // The splits are rebuilt from copies, which clone the children. The cloned children are
+            // then re-parented to this node; the source node's children keep their parent.
             Splits.Clear();
             foreach (var split in node.Splits)
             {
