@@ -229,7 +229,9 @@ namespace Player
                 {
                     continue;
                 }
-                Add(type, null, SceneFiller.IsUiType(type) ? canvasObject.transform : null);
+                // The rate prompt's Awake reads the session count that ApplicationManager's Awake has just raised, so it
+                // wakes after it: not under the canvas, which wakes first.
+                Add(type, null, SceneFiller.IsUiType(type) && type != typeof(Scripts.UI.ShowRateAppController) ? canvasObject.transform : null);
             }
 
             BuildViews<MenuView>(Resolve<MenusManager>(), "_views", view => ((MenuView)view).MenuType.ToString());
@@ -242,6 +244,7 @@ namespace Player
             }
             ConnectVoiceInputs(_loader, _prefabs);
             SceneSettings.AddTagRows(_loader, _prefabs);
+            SceneSettings.ConnectOutline(this);
 
             // Scene load: every object is in place and active before the first Awake runs, in scene order.
             _loader.SetActive(true);

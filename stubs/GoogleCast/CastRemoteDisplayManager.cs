@@ -1,4 +1,4 @@
-// Stand-in for the Google Cast Remote Display plug-in (stubs/GoogleCast): finds no cast devices until a test adds one (stand-in-only: AddDevice); selecting a found device starts a session.
+// Stand-in for the Google Cast Remote Display plug-in (stubs/GoogleCast): finds no cast devices until a test adds one (stand-in-only: AddDevice); selecting a found device starts a session on the next frame.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -41,6 +41,7 @@ namespace Google.Cast.RemoteDisplay
         private readonly List<CastDevice> _devices = new List<CastDevice>();
         private CastError _lastError;
         private bool _isCasting;
+        private string _connectingDeviceId;
 
         public Texture RemoteDisplayTexture { get; set; }
 
@@ -67,12 +68,24 @@ namespace Google.Cast.RemoteDisplay
                 RemoteDisplayErrorEvent.Invoke(this);
                 return;
             }
+            // The device answers later: the session starts on the next frame.
+            _connectingDeviceId = deviceId;
+        }
+
+        protected void Update()
+        {
+            if (_connectingDeviceId == null)
+            {
+                return;
+            }
+            _connectingDeviceId = null;
             _isCasting = true;
             RemoteDisplaySessionStartEvent.Invoke(this);
         }
 
         public void StopRemoteDisplaySession()
         {
+            _connectingDeviceId = null;
             if (!_isCasting)
             {
                 return;

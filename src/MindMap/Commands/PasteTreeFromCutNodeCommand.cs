@@ -20,8 +20,9 @@ namespace Scripts.MindMap.Commands
 
 		public PasteTreeFromCutNodeCommand(LayoutNode node, Vector3 newWorldPosition, int rootIndex = -1) {
             _rootIndex = rootIndex;
-			// This needs RealLocalPosition to have a value, or the constructor throws.
-			_oldWorldPosition = node.RealLocalPosition.Value;
+			// Only Undo of a former root reads it, and a root always has a real position; a node
+			// hidden in a folded branch has none.
+			_oldWorldPosition = node.RealLocalPosition.GetValueOrDefault();
 			_newWorldPosition = newWorldPosition;
 
 			_cutNodeState = node.Clone();

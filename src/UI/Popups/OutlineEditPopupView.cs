@@ -235,7 +235,12 @@ namespace Scripts.UI.Popups
             _firstPlaceholderNodeDataIndex = _lastPlaceholderNodeDataIndex = -1;
             _placeholderItems.Clear();
             
-            RebuildOutlineLayout(_optimizedLayout.ScrollPosition);
+            // A drop that opened another popup has hidden this view and dropped its controller;
+            // Initialize rebuilds the list when the view is shown again.
+            if (_controller != null)
+            {
+                RebuildOutlineLayout(_optimizedLayout.ScrollPosition);
+            }
         }
 
         private void OnSearchStringValueChanged(string searchString)
