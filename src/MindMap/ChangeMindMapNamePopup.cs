@@ -29,9 +29,9 @@ namespace Scripts.MindMap
         
         protected override void OnConfirmedChanges(string newTextValue)
         {
-            // The callback runs before Close, so it still sees the popup open.
-            _callback?.Invoke(newTextValue);
+            // The popup closes before the callback runs, as the callback may open another popup.
             view.Close();
+            _callback?.Invoke(newTextValue);
         }
     }
 }

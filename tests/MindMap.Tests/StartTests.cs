@@ -12,6 +12,10 @@ namespace MindMap.Tests
         [Fact]
         public void StartShowsTheMapsListWithTheNamesInsideTheFiles()
         {
+            if (Directory.Exists(MapsFolder))
+            {
+                Directory.Delete(MapsFolder, true);
+            }
             Directory.CreateDirectory(MapsFolder);
             foreach (var (file, name) in new[] { ("a.mindmapar", "Plan A"), ("b.mindmapar", "Trip") })
             {

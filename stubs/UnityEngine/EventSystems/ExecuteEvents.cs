@@ -58,7 +58,15 @@ namespace UnityEngine.EventSystems
             var handlers = GetHandlers<T>(target);
             foreach (var handler in handlers)
             {
-                functor(handler, eventData);
+                // As in Unity, a handler's exception is logged and the other handlers still run.
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             return handlers.Count > 0;
         }
