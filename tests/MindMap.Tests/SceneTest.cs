@@ -32,6 +32,11 @@ namespace MindMap.Tests
             {
                 Directory.Delete(MapsFolder, true);
             }
+            if (clearMaps)
+            {
+                // The map left open by the previous scene is gone with the folder: nothing to reopen at start.
+                PlayerPrefs.DeleteKey("OpenedMindMapFilePath");
+            }
             Directory.CreateDirectory(MapsFolder);
             var scene = SceneBuilder.Build();
             Frames(1);
