@@ -244,6 +244,7 @@ namespace Player
             }
             ConnectVoiceInputs(_loader, _prefabs);
             SceneSettings.AddTagRows(_loader, _prefabs);
+            SceneSettings.AttachInputActionPanel(_loader, _prefabs);
             SceneSettings.ConnectOutline(this);
 
             // Scene load: every object is in place and active before the first Awake runs, in scene order.
