@@ -226,18 +226,5 @@ namespace MindMap.Tests
         {
             Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
         }
-
-        private static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    return (T)field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name + "." + name);
-        }
     }
 }

@@ -360,24 +360,6 @@ namespace MindMap.Tests
             return (T)scene.PopupsManager.OpennedPopup;
         }
 
-        private static object Field(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Click(object view, string button)
-        {
-            ((Button)Field(view, button)).onClick.Invoke();
-        }
-
         private sealed class WebServer : IDisposable
         {
             private readonly HttpListener _listener = new HttpListener();

@@ -42,11 +42,6 @@ namespace MindMap.Tests
             return scene;
         }
 
-        private static void Click(object owner, string buttonField)
-        {
-            Field<Button>(owner, buttonField).onClick.Invoke();
-        }
-
         /// <summary>Opens the mind map popup from the menu title and presses the action with this label key.</summary>
         private static void MindMapPopupAction(BuiltScene scene, string key)
         {
@@ -66,19 +61,6 @@ namespace MindMap.Tests
         {
             var layout = scene.Get<MindMapLayoutManager>();
             return layout.GetNodeCore(layout.RootNodes.First().ID);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return (T)field.GetValue(target);
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         private static void Hold(Vector2 position, float seconds)

@@ -376,28 +376,5 @@ namespace MindMap.Tests
             Assert.True(label.gameObject.activeInHierarchy);
             return Field<TMP_Text>(label, "_label").text;
         }
-
-        private static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field != null)
-                {
-                    return (T)field.GetValue(owner);
-                }
-                var property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (property != null)
-                {
-                    return (T)property.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Click(object owner, string buttonField)
-        {
-            Field<Button>(owner, buttonField).onClick.Invoke();
-        }
     }
 }

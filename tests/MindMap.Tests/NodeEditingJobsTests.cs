@@ -506,21 +506,8 @@ namespace MindMap.Tests
 
         private static void Click(Component owner, string field)
         {
-            ((Button)Field(owner, field)).onClick.Invoke();
+            SceneTest.Click((object)owner, field);
             Frames(1);
-        }
-
-        private static object Field(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
         }
     }
 }

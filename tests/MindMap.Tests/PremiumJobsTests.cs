@@ -270,23 +270,5 @@ namespace MindMap.Tests
             Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
             RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 2000);
         }
-
-        private static object Field(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                {
-                    return field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Click(object owner, string button)
-        {
-            ((Button)Field(owner, button)).onClick.Invoke();
-        }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Player;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace MindMap.Tests
 {
@@ -41,6 +43,37 @@ namespace MindMap.Tests
             var scene = SceneBuilder.Build();
             Frames(1);
             return scene;
+        }
+
+        /// <summary>A field (often a private serialized one) or property of a scene object, as the scene holds it.</summary>
+        protected static T Field<T>(object owner, string name)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, flags);
+                if (field != null)
+                {
+                    return (T)field.GetValue(owner);
+                }
+                var property = type.GetProperty(name, flags);
+                if (property != null)
+                {
+                    return (T)property.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        protected static object Field(object owner, string name)
+        {
+            return Field<object>(owner, name);
+        }
+
+        /// <summary>Presses a view's button as the event system would.</summary>
+        protected static void Click(object owner, string button)
+        {
+            Field<Button>(owner, button).onClick.Invoke();
         }
 
         protected static void Frames(int count)

@@ -129,18 +129,5 @@ namespace MindMap.Tests
             ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerClickHandler);
             Frames(1);
         }
-
-        private static object Field(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
     }
 }
