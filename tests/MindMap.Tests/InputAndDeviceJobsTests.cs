@@ -102,13 +102,14 @@ namespace MindMap.Tests
         [Fact]
         public void TapOnANodeFocusesItAndOpensTheNodeMenuLongPressTogglesTheRotationCentre()
         {
-            var scene = OpenNewMap();
+            var scene = OpenMapFile("<node ID=\"1\" TEXT=\"Root\"><node ID=\"2\" TEXT=\"Child\" POSITION=\"right\" /></node>");
             var root = Root(scene);
+            var child = scene.Get<MindMapLayoutManager>().GetNodeCore("2");
             var camera = scene.Camera.transform;
             camera.position = new Vector3(1f, 0.5f, -10f);
-            Input.QueueTap(OnScreen(scene, root.CachedTransform.position));
+            Input.QueueTap(OnScreen(scene, child.CachedTransform.position));
             RunUntil(() => scene.PopupsManager.OpennedPopup is NodeRadialPopup, 300);
-            Assert.True(Vector3.Distance(camera.position, root.CachedTransform.position - camera.forward * 10f) <= 0.1f);
+            Assert.True(Vector3.Distance(camera.position, child.CachedTransform.position - camera.forward * 10f) <= 0.1f);
             scene.PopupsManager.OpennedPopup.View.Close();
             Frames(30);
 
