@@ -21,6 +21,16 @@ namespace MindMap.Tests
             Application.temporaryCachePath = Path.Combine(DataFolder, "cache");
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Application.temporaryCachePath);
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) =>
+            {
+                try
+                {
+                    Directory.Delete(DataFolder, true);
+                }
+                catch (IOException)
+                {
+                }
+            };
             // A device past its first run: the first-time flow (a new map and its tutorial) is done. Its test sets it back to 0.
             PlayerPrefs.SetInt("FirstTimeFlowTimes", 1);
         }
