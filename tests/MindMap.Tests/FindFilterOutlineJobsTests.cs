@@ -262,17 +262,8 @@ namespace MindMap.Tests
         private static BuiltScene OpenMap()
         {
             Android.BillingManager.Reset();
-            if (Directory.Exists(MapsFolder))
-            {
-                Directory.Delete(MapsFolder, true);
-            }
-            Directory.CreateDirectory(MapsFolder);
-            File.WriteAllText(Path.Combine(MapsFolder, "Pets.mindmapar"), MapXml);
-            var scene = StartApp(false);
-            var item = UnityEngine.Object.FindObjectsOfType<MindMapItem>(false).Single(i => i.Name == "Pets");
-            Field<Button>(item, "_selectButton").onClick.Invoke();
-            Field<Button>(scene.PopupsManager.OpennedPopup.View, "_cancelButton").onClick.Invoke();
-            RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu);
+            var scene = StartAppWithMaps(("Pets.mindmapar", MapXml));
+            OpenListedMap(scene, "Pets");
             return scene;
         }
 

@@ -40,7 +40,7 @@ namespace MindMap.Tests
             using var server = new WebServer();
             server.Files["/picture.png"] = Picture(64, 32);
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Images");
             var node = UnlockImageNodes(scene);
 
             OpenRadialMenu(scene);
@@ -75,17 +75,13 @@ namespace MindMap.Tests
         public void ImagesFromTheGalleryAndTheCameraGoToTheCropPopup()
         {
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Images");
             UnlockImageNodes(scene);
 
             OpenRadialMenu(scene);
             ClickRadialButton(scene, "node_radial_popup_image_node");
             WaitPopup<ImportNodeImagePopup>(scene);
-            Click(scene.Find<ImportImagePopupView>(), "_openGalleryButton");
-            var galleryPath = (string)Android.UnityPlayerActivity.CallsTo("SelectImageFromGallery").Single().Args[0];
-            File.WriteAllBytes(galleryPath, Picture(40, 40));
-            Android.UnityPlayer.UnitySendMessage(AndroidNativeCallbacks.GameObjectName, "OnImageFromGallery", galleryPath);
-            WaitPopup<CropNodeImagePopup>(scene);
+            var galleryPath = PickFromGallery(scene);
             Click(scene.Find<CropImagePopupView>(), "_confirmButton");
             Frames(2);
             // Shown on the node: the smallest crop frame, 200 of 900, of the 40 x 40 picture.
@@ -117,16 +113,12 @@ namespace MindMap.Tests
         public void ImportedImagesAreOfferedAndAnImageIsViewedRecroppedAndDeleted()
         {
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Images");
             var node = UnlockImageNodes(scene);
             OpenRadialMenu(scene);
             ClickRadialButton(scene, "node_radial_popup_image_node");
             WaitPopup<ImportNodeImagePopup>(scene);
-            Click(scene.Find<ImportImagePopupView>(), "_openGalleryButton");
-            var galleryPath = (string)Android.UnityPlayerActivity.CallsTo("SelectImageFromGallery").Single().Args[0];
-            File.WriteAllBytes(galleryPath, Picture(40, 40));
-            Android.UnityPlayer.UnitySendMessage(AndroidNativeCallbacks.GameObjectName, "OnImageFromGallery", galleryPath);
-            WaitPopup<CropNodeImagePopup>(scene);
+            PickFromGallery(scene);
             Click(scene.Find<CropImagePopupView>(), "_confirmButton");
             RunUntil(() => ShownImage() is Texture2D texture && texture.width == 9);
 
@@ -178,7 +170,7 @@ namespace MindMap.Tests
             using var server = new WebServer();
             UserSaveDataManager.IsMobileDataRequestNeeded = true;
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Images");
             // A map with a web image not downloaded yet (the server does not have it at first).
             var node = UnityEngine.Object.FindObjectsOfType<NodeCore>(false).Single().Node;
             var imageData = new CroppedImageData { Url = server.Url + "picture.png", CropX = 0.5f, CropY = 0.5f, CropWidth = 0.5f, CropHeight = 1f };
@@ -235,7 +227,7 @@ namespace MindMap.Tests
             server.Files["/page.html"] = Encoding.UTF8.GetBytes("<html><head><link rel=\"icon\" href=\"/site.ico\"></head></html>");
             server.Files["/site.ico"] = Ico(32);
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Images");
             var node = UnityEngine.Object.FindObjectsOfType<NodeCore>(false).Single().Node;
             var linked = node.Clone();
             linked.Hyperlinks = new List<string> { server.Url + "page.html" };
@@ -341,16 +333,6 @@ namespace MindMap.Tests
             view.GetComponentsInChildren<RadialButton>(false).First(b => b.tooltipText.text == name).button.onClick.Invoke();
         }
 
-        private static void OpenNewMap(BuiltScene scene)
-        {
-            RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
-            Click(scene.Find<MindMapsListMenuView>(), "_newMapButton");
-            WaitPopup<InputNewMindMapNamePopup>(scene);
-            EnterText(scene.Find<InputPopupView>(), "Images");
-            WaitPopup<AllowARPermissionsPopup>(scene);
-            Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
-            RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 2000);
-        }
 
         /// <summary>Waits for the popup and one more frame, as its view wires its buttons in Start.</summary>
         private static T WaitPopup<T>(BuiltScene scene) where T : class, IPopupController
@@ -420,6 +402,17 @@ namespace MindMap.Tests
             }
         }
 
+        /// <summary>The import popup's gallery button; the device answers with a 40 x 40 picture; the crop popup follows.</summary>
+        private static string PickFromGallery(BuiltScene scene)
+        {
+            Click(scene.Find<ImportImagePopupView>(), "_openGalleryButton");
+            var galleryPath = (string)Android.UnityPlayerActivity.CallsTo("SelectImageFromGallery").Single().Args[0];
+            File.WriteAllBytes(galleryPath, Picture(40, 40));
+            Android.UnityPlayer.UnitySendMessage(AndroidNativeCallbacks.GameObjectName, "OnImageFromGallery", galleryPath);
+            WaitPopup<CropNodeImagePopup>(scene);
+            return galleryPath;
+        }
+
         private static byte[] Picture(int width, int height)
         {
             var texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
@@ -433,18 +426,5 @@ namespace MindMap.Tests
             return texture.EncodeToPNG();
         }
 
-        private static void OpenListedMap(BuiltScene scene, string name, bool waitUntilOpened = true)
-        {
-            RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
-            Frames(1);
-            var item = scene.Find<MindMapsListMenuView>().GetComponentsInChildren<MindMapItem>(false).First(i => i.MindMapFileInfo.Name == name);
-            Click(item, "_selectButton");
-            WaitPopup<AllowARPermissionsPopup>(scene);
-            Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
-            if (waitUntilOpened)
-            {
-                RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 2000);
-            }
-        }
     }
 }

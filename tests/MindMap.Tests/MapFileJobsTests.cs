@@ -83,7 +83,7 @@ namespace MindMap.Tests
         [Fact]
         public void MapFromListOpensWithItsVisualsAndNonMapShowsError()
         {
-            var scene = StartWithMaps(("trip.mindmapar", TripMap), ("notes.mindmapar", "shopping: milk, bread"));
+            var scene = StartAppWithMaps(("trip.mindmapar", TripMap), ("notes.mindmapar", "shopping: milk, bread"));
 
             SelectMap("Trip");
             CancelArPermissions(scene);
@@ -110,7 +110,7 @@ namespace MindMap.Tests
         [Fact]
         public void EditIsSavedByAutosavePauseAndCloseAndMapReopensAtStart()
         {
-            var scene = StartWithMaps(("trip.mindmapar", TripMap));
+            var scene = StartAppWithMaps(("trip.mindmapar", TripMap));
             var file = Path.Combine(MapsFolder, "trip.mindmapar");
             scene.Get<MindMapManager>().mindMapAutosaveInterval = 0.05f;
             SelectMap("Trip");
@@ -143,7 +143,7 @@ namespace MindMap.Tests
         [Fact]
         public void RenameAndDeleteFromList()
         {
-            var scene = StartWithMaps(("trip.mindmapar", TripMap), ("notes.mindmapar", "shopping: milk, bread"));
+            var scene = StartAppWithMaps(("trip.mindmapar", TripMap), ("notes.mindmapar", "shopping: milk, bread"));
             var file = Path.Combine(MapsFolder, "trip.mindmapar");
             var resources = Path.Combine(Application.persistentDataPath, "mindmapresources", "trip");
             Directory.CreateDirectory(resources);
@@ -245,7 +245,7 @@ namespace MindMap.Tests
             File.WriteAllBytes(image, pixels.EncodeToPNG());
             var withImage = TripMap.Replace("<node ID=\"4\" TEXT=\"Tent\" />",
                 "<node ID=\"4\" TEXT=\"Tent\"><image FILE_PATH=\"" + image + "\" CROP_X=\"0\" CROP_Y=\"0\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" /></node>");
-            var scene = StartWithMaps(("trip.mindmapar", withImage), ("plain.mindmapar", FreeMindMap.Replace("<map version=\"1.0.1\">", "<map version=\"1.0\" name=\"Plain\">")));
+            var scene = StartAppWithMaps(("trip.mindmapar", withImage), ("plain.mindmapar", FreeMindMap.Replace("<map version=\"1.0.1\">", "<map version=\"1.0\" name=\"Plain\">")));
 
             var native = File.ReadAllText(Share(scene, "Trip", 0));
             Assert.Contains("TEXT=\"Tent\"", native);
@@ -308,19 +308,6 @@ namespace MindMap.Tests
             return loading;
         }
 
-        private static BuiltScene StartWithMaps(params (string File, string Content)[] maps)
-        {
-            if (Directory.Exists(MapsFolder))
-            {
-                Directory.Delete(MapsFolder, true);
-            }
-            Directory.CreateDirectory(MapsFolder);
-            foreach (var map in maps)
-            {
-                File.WriteAllText(Path.Combine(MapsFolder, map.File), map.Content);
-            }
-            return StartApp(false);
-        }
 
         private static MindMapItem[] ListedItems()
         {

@@ -380,25 +380,9 @@ namespace MindMap.Tests
         private static BuiltScene OpenMap(string xml = MapXml)
         {
             Android.BillingManager.Reset();
-            UserSaveDataManager.OpenedMindMapFilePath = null;
             UserSaveDataManager.UseSimplifiedNodeRadialMenu = false;
-            Directory.CreateDirectory(MapsFolder);
-            foreach (var file in Directory.GetFiles(MapsFolder))
-            {
-                File.Delete(file);
-            }
-            File.WriteAllText(MapFile, xml);
-            var scene = StartApp(clearMaps: false);
-            Frames(2);
-            Click(scene.Find<MindMapItem>(), "_selectButton");
-            Frames(1);
-            var permissions = scene.Find<AllowARPermissionsPopupView>();
-            if (permissions.gameObject.activeInHierarchy)
-            {
-                Click(permissions, "_cancelButton");
-            }
-            var manager = scene.Get<MindMapManager>();
-            RunUntil(() => manager.OpenedMapData != null && scene.Find<EditMindMapMenuView>().gameObject.activeInHierarchy, 3000);
+            var scene = StartAppWithMaps((Path.GetFileName(MapFile), xml));
+            OpenListedMap(scene, "Plan");
             Frames(60);
             return scene;
         }

@@ -56,7 +56,7 @@ namespace MindMap.Tests
         {
             var scene = StartApp();
             var premium = scene.Get<PremiumFeaturesManager>();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Plans");
             var view = OpenPackPopup(scene);
 
             Click(view, "_learnMoreButton");
@@ -84,7 +84,7 @@ namespace MindMap.Tests
         {
             var scene = StartApp();
             var premium = scene.Get<PremiumFeaturesManager>();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Plans");
             var view = OpenPackPopup(scene);
             Frames(5);
 
@@ -104,7 +104,7 @@ namespace MindMap.Tests
             UserConsentUtility.IsUserInEea = true;
             var scene = StartApp();
             var premium = scene.Get<PremiumFeaturesManager>();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Plans");
             Assert.True(scene.Get<UserConsentManager>().IsUserInEea);
             // The set reward time, shortened so the test can watch it run out.
             premium.TemporaryPremiumRewardForUserConsent = 1.5f;
@@ -183,7 +183,7 @@ namespace MindMap.Tests
         public void ScreenCaptureSharesTheChosenImageWatermarkedUntilBought()
         {
             var scene = StartApp();
-            OpenNewMap(scene);
+            OpenNewMap(scene, "Plans");
             var captureButton = scene.Get<ScreenCaptureButton>();
             var shots = scene.Get<ScreenShotManagerBase>();
             var watermarkShown = scene.Get<ScreenShotWaterMark>().gameObject.AddComponent<ShownCounter>();
@@ -254,21 +254,6 @@ namespace MindMap.Tests
             var button = UnityEngine.Object.FindObjectsOfType<MindMapPopupButton>(false)
                 .Single(b => ((MindMapActionButtonData)Field(b, "_data")).ActionName == actionName);
             Click(button, "_button");
-        }
-
-        private static void OpenNewMap(BuiltScene scene)
-        {
-            RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
-            Click(scene.Find<MindMapsListMenuView>(), "_newMapButton");
-            RunUntil(() => scene.PopupsManager.OpennedPopup is InputNewMindMapNamePopup);
-            Frames(1);
-            var input = scene.Find<InputPopupView>();
-            ((TMPro.TMP_InputField)Field(input, "_inputField")).text = "Plans";
-            Click(input, "_confirmButton");
-            RunUntil(() => scene.PopupsManager.OpennedPopup is AllowARPermissionsPopup);
-            Frames(1);
-            Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
-            RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 2000);
         }
     }
 }

@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Player;
+using Scripts.MindMap;
+using Scripts.UI.Menus;
+using Scripts.UI.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,19 +44,71 @@ namespace MindMap.Tests
         /// <summary>Empties the maps folder, builds the scene and runs its first frame (Start).</summary>
         protected static BuiltScene StartApp(bool clearMaps = true)
         {
-            if (clearMaps && Directory.Exists(MapsFolder))
-            {
-                Directory.Delete(MapsFolder, true);
-            }
             if (clearMaps)
             {
-                // The map left open by the previous scene is gone with the folder: nothing to reopen at start.
-                PlayerPrefs.DeleteKey("OpenedMindMapFilePath");
+                ClearMaps();
             }
             Directory.CreateDirectory(MapsFolder);
             var scene = SceneBuilder.Build();
             Frames(1);
             return scene;
+        }
+
+        /// <summary>Starts the app with only these map files in the maps folder.</summary>
+        protected static BuiltScene StartAppWithMaps(params (string File, string Content)[] maps)
+        {
+            ClearMaps();
+            Directory.CreateDirectory(MapsFolder);
+            foreach (var map in maps)
+            {
+                File.WriteAllText(Path.Combine(MapsFolder, map.File), map.Content);
+            }
+            return StartApp(false);
+        }
+
+        private static void ClearMaps()
+        {
+            if (Directory.Exists(MapsFolder))
+            {
+                Directory.Delete(MapsFolder, true);
+            }
+            // The map left open by the previous scene is gone with the folder: nothing to reopen at start.
+            PlayerPrefs.DeleteKey("OpenedMindMapFilePath");
+        }
+
+        /// <summary>From the maps list: the new-map button, the name, then past the AR permission popup to the edit menu.</summary>
+        protected static void OpenNewMap(BuiltScene scene, string name)
+        {
+            RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
+            Click(scene.Find<MindMapsListMenuView>(), "_newMapButton");
+            RunUntil(() => scene.PopupsManager.OpennedPopup is InputNewMindMapNamePopup);
+            Frames(1);
+            var input = scene.Find<InputPopupView>();
+            Field<TMPro.TMP_InputField>(input, "_inputField").text = name;
+            Click(input, "_confirmButton");
+            RunUntil(() => scene.PopupsManager.OpennedPopup is AllowARPermissionsPopup);
+            Frames(1);
+            Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
+            RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 2000);
+        }
+
+        /// <summary>Selects the listed map of this name, cancels the AR permission popup if it shows, and (unless told not
+        /// to) waits for the edit menu.</summary>
+        protected static void OpenListedMap(BuiltScene scene, string name, bool waitUntilOpened = true)
+        {
+            RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
+            Frames(1);
+            var item = scene.Find<MindMapsListMenuView>().GetComponentsInChildren<MindMapItem>(false).First(i => i.Name == name);
+            Click(item, "_selectButton");
+            Frames(1);
+            if (scene.PopupsManager.OpennedPopup is AllowARPermissionsPopup)
+            {
+                Click(scene.Find<AllowARPermissionsPopupView>(), "_cancelButton");
+            }
+            if (waitUntilOpened)
+            {
+                RunUntil(() => scene.MenusManager.CurrentMenu is EditMindMapMenu, 3000);
+            }
         }
 
         /// <summary>A field (often a private serialized one) or property of a scene object, as the scene holds it.</summary>

@@ -71,25 +71,10 @@ namespace MindMap.Tests
         /// <summary>Starts the app with one map and opens it from the maps list.</summary>
         private static BuiltScene OpenMap()
         {
-            UserSaveDataManager.OpenedMindMapFilePath = null;
             UserSaveDataManager.UseSimplifiedNodeRadialMenu = false;
-            Directory.CreateDirectory(MapsFolder);
-            foreach (var file in Directory.GetFiles(MapsFolder))
-            {
-                File.Delete(file);
-            }
-            File.WriteAllText(Path.Combine(MapsFolder, "plan.mindmapar"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<map version=\"1.0\" name=\"Plan\">" +
-                "<node ID=\"1\" TEXT=\"Root\"><node ID=\"2\" TEXT=\"A\" /></node></map>");
-            var scene = StartApp(clearMaps: false);
-            Frames(2);
-            ((Button)Field(scene.Find<MindMapItem>(), "_selectButton")).onClick.Invoke();
-            Frames(1);
-            var permissions = scene.Find<AllowARPermissionsPopupView>();
-            if (permissions.gameObject.activeInHierarchy)
-            {
-                ((Button)Field(permissions, "_cancelButton")).onClick.Invoke();
-            }
-            RunUntil(() => scene.Get<MindMapManager>().OpenedMapData != null && scene.Find<EditMindMapMenuView>().gameObject.activeInHierarchy, 3000);
+            var scene = StartAppWithMaps(("plan.mindmapar", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<map version=\"1.0\" name=\"Plan\">" +
+                "<node ID=\"1\" TEXT=\"Root\"><node ID=\"2\" TEXT=\"A\" /></node></map>"));
+            OpenListedMap(scene, "Plan");
             Frames(60);
             return scene;
         }
