@@ -54,31 +54,22 @@ namespace Scripts.Native
 
         public void OnVoiceInputResult(string result)
         {
-            // Cleared before the call, so the callback may register a new request.
-            var callback = _voiceInputCallback;
-            _voiceInputCallback = null;
-            callback?.Invoke(result);
+            Answer(ref _voiceInputCallback, result);
         }
 
         public void OnMakePhoto(string path)
         {
-            var callback = _makePhotoCallback;
-            _makePhotoCallback = null;
-            callback?.Invoke(path);
+            Answer(ref _makePhotoCallback, path);
         }
 
         public void OnImageFromGallery(string path)
         {
-            var callback = _imageFromGalleryCallback;
-            _imageFromGalleryCallback = null;
-            callback?.Invoke(path);
+            Answer(ref _imageFromGalleryCallback, path);
         }
 
         public void OnImportMindMap(string path)
         {
-            var callback = _importMindMapCallback;
-            _importMindMapCallback = null;
-            callback?.Invoke(path);
+            Answer(ref _importMindMapCallback, path);
         }
 
         /// <summary>
@@ -87,12 +78,20 @@ namespace Scripts.Native
         /// </summary>
         public void OnNativeActivityFinished(string isSuccess)
         {
-            var callback = _startNativeActivityCallback;
-            _startNativeActivityCallback = null;
             bool success;
-            callback?.Invoke(bool.TryParse(isSuccess, out success) && success);
+            Answer(ref _startNativeActivityCallback, bool.TryParse(isSuccess, out success) && success);
         }
 
         #endregion
+
+        /// <summary>
+        /// Cleared before the call, so the callback may register a new request.
+        /// </summary>
+        private static void Answer<T>(ref Action<T> pendingCallback, T answer)
+        {
+            var callback = pendingCallback;
+            pendingCallback = null;
+            callback?.Invoke(answer);
+        }
     }
 }

@@ -1,29 +1,15 @@
 using Scripts.Native;
-using UnityEngine;
 
 namespace Scripts.Utils.Url
 {
     /// <summary>
-    /// Opens a link outside the app: on Android through the native side, elsewhere through the
-    /// engine.
+    /// Opens a link outside the app through the native side.
     /// </summary>
     public class OpenUrlCommand
     {
         public void Execute(string url)
         {
-            if (string.IsNullOrEmpty(url))
-            {
-                return;
-            }
-
-            if (Application.platform == RuntimePlatform.Android)
-            {
-                NativeUtils.OpenUrl(url);
-            }
-            else
-            {
-                Application.OpenURL(url);
-            }
+            NativeUtils.OpenUrl(url);
         }
     }
 }
