@@ -51,10 +51,13 @@ namespace UnityEngine
                 InstantiateMaterial(0);
                 return _sharedMaterials[0];
             }
+            // A material set from outside is shared until the next read; this renderer's own copy set back stays its own.
             set
             {
-                sharedMaterial = value;
-                _isInstance[0] = true;
+                if (_sharedMaterials.Length == 0 || !_isInstance[0] || !ReferenceEquals(_sharedMaterials[0], value))
+                {
+                    sharedMaterial = value;
+                }
             }
         }
 
