@@ -165,6 +165,34 @@ namespace MindMap.Tests
         }
 
         [Fact]
+        public void TwoNodesShowTheirOwnImagesAndDeletingOneKeepsTheOther()
+        {
+            var images = new[] { 40, 20 }.Select(size =>
+            {
+                var path = Path.Combine(DataFolder, "picture" + size + ".png");
+                File.WriteAllBytes(path, Picture(size, size));
+                return "<image FILE_PATH=\"" + path + "\" CROP_X=\"0.5\" CROP_Y=\"0.5\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" />";
+            }).ToArray();
+            var scene = StartAppWithMaps(("pictures.mindmapar", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<map version=\"1.0\" name=\"Pictures\">" +
+                "<node ID=\"1\" TEXT=\"Root\">" + images[0] + "<node ID=\"2\" TEXT=\"A\">" + images[1] + "</node></node></map>"));
+            Android.BillingManager.MakePurchase("premium_features");
+            OpenListedMap(scene, "Pictures");
+            Func<string, int> shownWidth = text => UnityEngine.Object.FindObjectsOfType<NodeImage>(false)
+                .SingleOrDefault(i => i.GetComponentInParent<NodeCore>().Node.Text == text)?.ImageRenderer.material.mainTexture?.width ?? 0;
+            RunUntil(() => shownWidth("Root") == 40 && shownWidth("A") == 20);
+
+            OpenRadialMenu(scene, "A");
+            ClickRadialButton(scene, "node_radial_popup_image_node");
+            WaitPopup<ViewImagePopup>(scene);
+            Click(scene.Find<ViewImagePopupView>(), "_editButton");
+            WaitPopup<EditNodeImagePopup>(scene);
+            Click(scene.Find<EditNodeImagePopupView>(), "_deleteImageButton");
+            Frames(2);
+            Assert.Equal(0, shownWidth("A"));
+            Assert.Equal(40, shownWidth("Root"));
+        }
+
+        [Fact]
         public void OnMobileDataUrlImagesWaitForTheUsersAnswer()
         {
             using var server = new WebServer();
