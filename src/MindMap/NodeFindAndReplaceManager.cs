@@ -217,6 +217,9 @@ namespace Scripts.MindMap
             _mindMapCommander.Execute(command);
 
             DisableVisuals();
+            // Every match is used, so nothing stays selected; the next Replace starts from its search again.
+            _currentIndex = -1;
+            _matchIndex = -1;
         }
         
         /// <summary>

@@ -96,9 +96,11 @@ namespace MindMap.Tests
             }
             Assert.Null(scene.PopupsManager.OpennedPopup);
             Field<Button>(tab, "_replaceButton").onClick.Invoke();
-            Assert.IsType<MessagePopup>(scene.PopupsManager.OpennedPopup);
+            var nothingFound = Assert.IsType<MessagePopup>(scene.PopupsManager.OpennedPopup);
             Assert.True(layout.TryGetNodeLabel(cats, out NodeLabel label));
             Assert.Equal("dog dog", Field<TMPro.TMP_Text>(label, "_label").text);
+            scene.PopupsManager.RequestClose(nothingFound);
+            RunUntil(() => scene.PopupsManager.OpennedPopup == null);
 
             commander.Undo();
             Assert.Equal("dog dog|cat bird", cats.Text + "|" + birdCat.Text);
@@ -106,12 +108,18 @@ namespace MindMap.Tests
             commander.Undo();
             Assert.Equal("cat cat|cat bird", cats.Text + "|" + birdCat.Text);
 
+            // Replace selects and replaces the first match, Replace All the rest; a Replace after it finds nothing.
             Field<InputFieldWithCustomKeyboard>(tab, "_replaceTextInput").text = "lynx";
+            Field<Button>(tab, "_replaceButton").onClick.Invoke();
+            Field<Button>(tab, "_replaceButton").onClick.Invoke();
             Field<Button>(tab, "_replaceAllButton").onClick.Invoke();
             Assert.Equal("lynx lynx|lynx bird", cats.Text + "|" + birdCat.Text);
             Assert.Equal("lynx lynx", Field<TMPro.TMP_Text>(label, "_label").text);
+            Assert.Null(scene.PopupsManager.OpennedPopup);
+            Field<Button>(tab, "_replaceButton").onClick.Invoke();
+            Assert.IsType<MessagePopup>(scene.PopupsManager.OpennedPopup);
             commander.Undo();
-            Assert.Equal("cat cat|cat bird", cats.Text + "|" + birdCat.Text);
+            Assert.Equal("lynx cat|cat bird", cats.Text + "|" + birdCat.Text);
             commander.Redo();
             Assert.Equal("lynx lynx|lynx bird", cats.Text + "|" + birdCat.Text);
         }
