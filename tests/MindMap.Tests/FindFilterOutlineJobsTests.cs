@@ -196,6 +196,10 @@ namespace MindMap.Tests
             Field<Button>(view, "_nextSearchResult").onClick.Invoke();
             Assert.Equal("2/2", Field<TMPro.TextMeshProUGUI>(view, "_searchResultsNumber").text);
             Assert.Equal(new[] { "cat bird" }, HighlightedRows(view));
+            Field<InputFieldWithCustomKeyboard>(view, "_searchInputField").text = "zebra";
+            Field<Button>(view, "_searchByText").onClick.Invoke();
+            Assert.Equal("0/0", Field<TMPro.TextMeshProUGUI>(view, "_searchResultsNumber").text);
+            Assert.Empty(HighlightedRows(view));
             Field<Button>(view, "_cancelSearch").onClick.Invoke();
 
             Field<Button>(Row(view, "Fish"), "_editNodeButton").onClick.Invoke();

@@ -165,6 +165,11 @@ namespace Scripts.UI.Popups
                 // row before scrolling.
                 _view.ScrollToItem(GetNodeLayoutIndexBySearchResultIndex(_currentSearchResultIndex));
             }
+            else if (MonoBehaviourUtils.NotNull(_view))
+            {
+                // Nothing to scroll to; refreshes the rows so the earlier search's highlight is removed.
+                _view.UpdateItemsData();
+            }
         }
 
         public void OnEditNode(int nodeIndex)
