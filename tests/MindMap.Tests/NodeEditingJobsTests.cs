@@ -132,6 +132,15 @@ namespace MindMap.Tests
             Frames(30);
             Assert.False(Layout(scene).GetNode("2").IsFolded);
             Assert.NotNull(Layout(scene).GetNodeCore("3"));
+
+            // Folding a root hides its whole tree.
+            NodeMenu(scene, "1", "node_radial_popup_fold");
+            Assert.True(Layout(scene).GetNode("1").IsFolded);
+            Assert.Null(Layout(scene).GetNodeCore("2"));
+            Assert.Null(Layout(scene).GetNodeCore("4"));
+            NodeMenu(scene, "1", "node_radial_popup_unfold");
+            Assert.NotNull(Layout(scene).GetNodeCore("3"));
+            Assert.NotNull(Layout(scene).GetNodeCore("4"));
         }
 
         [Fact]
@@ -387,10 +396,19 @@ namespace MindMap.Tests
             return scene;
         }
 
-        /// <summary>Taps the node (NodeUnpressHandler opens the node menu), then presses the menu's button named by key.</summary>
+        /// <summary>Taps the node (a root through the input queue; NodeUnpressHandler opens the node menu), then presses the
+        /// menu's button named by key.</summary>
         private static void NodeMenu(BuiltScene scene, string nodeId, string key)
         {
-            Tap(scene.Find<NodeUnpressHandler>(), Layout(scene).GetNodeCore(nodeId));
+            NodeCore core = Layout(scene).GetNodeCore(nodeId);
+            if (core.Node.IsRoot)
+            {
+                UnityEngine.Input.QueueTap(scene.Camera.WorldToScreenPoint(core.CachedTransform.position));
+            }
+            else
+            {
+                Tap(scene.Find<NodeUnpressHandler>(), core);
+            }
             var view = Shown<DynamicRadialPopupView>(scene);
             var name = scene.Get<LocalizationManager>()[key];
             var button = view.GetComponentsInChildren<RadialButton>().First(b => b.tooltipText.text == name);
