@@ -175,17 +175,17 @@ namespace MindMap.Tests
             Close(scene);
             NodeMenu(scene, "3", "node_radial_popup_jump_link");
             var linkMenu = Shown<LinkNodesMenuView>(scene);
-            Tap(linkMenu.GetComponent<SelectNodeByTap>(), Layout(scene).GetNodeCore("4"));
+            TapOnScreen(scene, "2");
             Click(linkMenu, "_linkNodeButton");
             Frames(30);
-            Assert.Equal("4", Layout(scene).GetNode("3").Link);
-            Assert.Equal("4", (string)SavedNode("A1").Attribute("LINK"));
+            Assert.Equal("2", Layout(scene).GetNode("3").Link);
+            Assert.Equal("2", (string)SavedNode("A1").Attribute("LINK"));
             UndoRedo(scene, () => Assert.False(Layout(scene).GetNode("3").HasLinkToNode), () => Assert.True(Layout(scene).GetNode("3").HasLinkToNode));
 
             // The jump button of the node's action menu brings the camera in front of the target.
             var camera = scene.Get<SceneComponents>().mindMapCamera.transform;
             Click(ActionMenu("3"), "_linkToNodeButton");
-            var target = Layout(scene).GetNodeCore("4").transform.position;
+            var target = Layout(scene).GetNodeCore("2").transform.position;
             RunUntil(() => Vector3.Distance(camera.position, target - camera.forward * 7f) < 0.05f);
 
             NodeMenu(scene, "3", "node_radial_popup_remove_jump_link");
@@ -200,37 +200,36 @@ namespace MindMap.Tests
         public void ArrowsAddDeleteAndRemoveAll()
         {
             var scene = OpenMap();
-            NodeMenu(scene, "3", "node_radial_popup_edit_arrows");
+            NodeMenu(scene, "2", "node_radial_popup_edit_arrows");
             var arrows = Shown<EditArrowsMenuView>(scene);
-            var tap = arrows.GetComponent<SelectNodeByTap>();
             Click((Component)Field(arrows, "_unidirectionalArrowToolButton"), "_button");
-            Tap(tap, Layout(scene).GetNodeCore("4"));
+            TapOnScreen(scene, "3");
             Click((Component)Field(arrows, "_bidirectionalArrowToolButton"), "_button");
-            Tap(tap, Layout(scene).GetNodeCore("1"));
-            var node = Layout(scene).GetNode("3");
-            Assert.Equal(new[] { "1:True", "4:False" }, node.ArrowLinks.Select(a => a.Destination + ":" + a.IsBidirectional).OrderBy(a => a).ToArray());
-            Assert.Equal("3", Layout(scene).GetNode("1").ArrowTargets.Single().Source);
-            Assert.Equal(2, SavedNode("A1").Elements("arrowlink").Count());
+            TapOnScreen(scene, "1");
+            var node = Layout(scene).GetNode("2");
+            Assert.Equal(new[] { "1:True", "3:False" }, node.ArrowLinks.Select(a => a.Destination + ":" + a.IsBidirectional).OrderBy(a => a).ToArray());
+            Assert.Equal("2", Layout(scene).GetNode("1").ArrowTargets.Single().Source);
+            Assert.Equal(2, SavedNode("A").Elements("arrowlink").Count());
             Close(scene);
             UndoRedo(scene, () => Assert.Empty(Layout(scene).GetNode("1").ArrowTargets), () => Assert.Single(Layout(scene).GetNode("1").ArrowTargets));
-            NodeMenu(scene, "3", "node_radial_popup_edit_arrows");
+            NodeMenu(scene, "2", "node_radial_popup_edit_arrows");
 
             // Deleting the arrow to the root, from the root's side.
             Click((Component)Field(arrows, "_deleteToolButton"), "_button");
-            Tap(tap, Layout(scene).GetNodeCore("1"));
-            Assert.Equal("4", Layout(scene).GetNode("3").ArrowLinks.Single().Destination);
+            TapOnScreen(scene, "1");
+            Assert.Equal("3", Layout(scene).GetNode("2").ArrowLinks.Single().Destination);
             Assert.Empty(Layout(scene).GetNode("1").ArrowTargets);
 
             Click((Component)Field(arrows, "_selectNodeToolButton"), "_button");
             Click(arrows, "_removeAllArrowsButton");
             Click(Shown<YesNoPopupView>(scene), "yesButton");
             Frames(30);
-            Assert.Empty(Layout(scene).GetNode("3").ArrowLinks);
-            Assert.Empty(Layout(scene).GetNode("4").ArrowTargets);
-            Assert.Empty(SavedNode("A1").Elements("arrowlink"));
+            Assert.Empty(Layout(scene).GetNode("2").ArrowLinks);
+            Assert.Empty(Layout(scene).GetNode("3").ArrowTargets);
+            Assert.Empty(SavedNode("A").Elements("arrowlink"));
 
             Close(scene);
-            UndoRedo(scene, () => Assert.Single(Layout(scene).GetNode("3").ArrowLinks), () => Assert.Empty(Layout(scene).GetNode("3").ArrowLinks));
+            UndoRedo(scene, () => Assert.Single(Layout(scene).GetNode("2").ArrowLinks), () => Assert.Empty(Layout(scene).GetNode("2").ArrowLinks));
         }
 
         [Fact]
@@ -405,6 +404,13 @@ namespace MindMap.Tests
             handler.GetType().GetMethod("ProcessGameObjectHit", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(handler, new object[] { node.gameObject });
             Frames(1);
+        }
+
+        /// <summary>A tap through the input queue on the node where the camera shows it.</summary>
+        private static void TapOnScreen(BuiltScene scene, string nodeId)
+        {
+            UnityEngine.Input.QueueTap(scene.Camera.WorldToScreenPoint(Layout(scene).GetNodeCore(nodeId).transform.position));
+            Frames(2);
         }
 
         /// <summary>Opens the mind map popup from the menu title and presses the button named by key.</summary>
