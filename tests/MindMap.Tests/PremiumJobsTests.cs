@@ -192,6 +192,7 @@ namespace MindMap.Tests
             Click(captureButton, "_button");
             Assert.IsType<ScreenCapturePopup>(scene.PopupsManager.OpennedPopup);
             Assert.Equal(1, watermarkShown.Times);
+            Assert.Equal("Made with a 3D mind map app", Field<TMPro.TMP_Text>(scene.Get<ScreenShotWaterMark>(), "_text").text);
             Assert.True(File.Exists(shots.ScreenShotWithBackground));
             Assert.True(File.Exists(shots.ScreenShotWithoutBackground));
             Assert.NotEqual(shots.ScreenShotWithBackground, shots.ScreenShotWithoutBackground);
