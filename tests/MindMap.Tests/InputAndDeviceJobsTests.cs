@@ -162,7 +162,7 @@ namespace MindMap.Tests
             Assert.Equal(new[] { 1 - focused[1], focused[1], 1 - focused[1] }, focused);
 
             MindMapPopupAction(scene, "help");
-            Assert.Equal(scene.Get<ApplicationManager>().HelpUrl, Application.OpenedUrls.Last());
+            Assert.Equal("https://example.com/help", Application.OpenedUrls.Last());
 
             Click(scene.Get<MindMapMenuTitle>(), "_mindMapPopupButton");
             Frames(2);

@@ -162,7 +162,9 @@ namespace MindMap.Tests
             Click(scene.PopupsManager.OpennedPopup.View, "_unsatisfiedButton");
             Assert.Equal(Popups.SendReportA, scene.PopupsManager.OpennedPopup.PopupType);
             Click(scene.PopupsManager.OpennedPopup.View, "_sendReport");
-            Assert.Single(UnityPlayerActivity.CallsTo("SendFeedback"));
+            var feedback = Assert.Single(UnityPlayerActivity.CallsTo("SendFeedback"));
+            Assert.Equal(new object[] { "feedback@example.com", "Feedback on the mind map app",
+                "Tell us what went wrong or what you would like to see changed:" }, feedback.Args.Take(3));
 
             // A week later the user is asked again, and rates the app.
             UserSaveDataManager.LastRateAppEngagementDateTime = DateTime.UtcNow.AddDays(-8);
