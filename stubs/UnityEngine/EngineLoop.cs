@@ -32,7 +32,7 @@ namespace UnityEngine
             s_pendingDestroys.Add(new PendingDestroy { Target = target, At = Time.time + Math.Max(0f, delay) });
         }
 
-        /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, OnPostRender, end-of-frame coroutines, deferred destroys.</summary>
+        /// <summary>Runs one frame: Start, FixedUpdate and trigger messages, Update, coroutines, LateUpdate, OnPostRender, end-of-frame coroutines, deferred destroys.</summary>
         public static void RunFrame()
         {
             Application.SetMainThread();
@@ -58,6 +58,7 @@ namespace UnityEngine
                         EngineMessages.Send(behaviour, "FixedUpdate");
                     }
                 }
+                PhysicsTriggers.Step();
                 CoroutineScheduler.RunAfterFixedUpdate();
             }
 

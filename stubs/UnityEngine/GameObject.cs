@@ -145,6 +145,10 @@ namespace UnityEngine
                 {
                     behaviour.OnBecameInactive();
                 }
+                else if (component is Collider)
+                {
+                    PhysicsTriggers.Drop((Collider)component);
+                }
             }
             foreach (Transform child in _transform.ChildrenSnapshot())
             {
