@@ -142,7 +142,11 @@ namespace Player
             if (prefab.GetComponent<NodeCore>() != null)
             {
                 prefab.layer = LayerMask.NameToLayer("Mind Map Element");
-                prefab.AddComponent<SphereCollider>().radius = 0.5f;
+                // NodeCore's trigger messages: a trigger sphere on a kinematic body.
+                var sphere = prefab.AddComponent<SphereCollider>();
+                sphere.radius = 0.5f;
+                sphere.isTrigger = true;
+                prefab.AddComponent<Rigidbody>().isKinematic = true;
             }
             var link = prefab.GetComponent<NodeLink>();
             if (link != null)
@@ -221,6 +225,11 @@ namespace Player
                 }
             }
 
+            // MindMapNavigationHelper's frustum volume: a convex trigger mesh.
+            var frustum = cameraObject.GetComponent<MeshCollider>();
+            frustum.convex = true;
+            frustum.isTrigger = true;
+
             // Every IService component, and the handlers and components nothing resolves but the scene holds.
             foreach (Type type in SceneFiller.AppAssembly.GetTypes().Where(IsSceneService).OrderBy(t => t.FullName, StringComparer.Ordinal)
                          .Concat(SceneSettings.OtherSceneTypes))
@@ -236,6 +245,8 @@ namespace Player
 
             BuildViews<MenuView>(Resolve<MenusManager>(), "_views", view => ((MenuView)view).MenuType.ToString());
             BuildViews<PopupView>(Resolve<PopupsManager>(), "_views", view => ((PopupView)view).PopupType.ToString());
+            // The edit menu holds the arrows to the trees off screen.
+            Add<Scripts.UI.MindMapPositionIndicatorContainerSetter>(null, Resolve<EditMindMapMenuView>().transform);
 
             SceneSettings.Apply(this, camera);
             foreach (Component component in _created.ToArray())

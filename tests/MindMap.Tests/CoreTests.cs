@@ -37,11 +37,11 @@ namespace MindMap.Tests
             "  </node>\n</map>";
 
         [Fact]
-        public void OpenedMapIsLaidOutInSplitsAndAFoldedBranchTakesNoRoom()
+        public void OpenedMapIsLaidOutInSplitsAFoldedBranchTakesNoRoomAndOverlappingRootsMoveApart()
         {
             var scene = StartApp();
             string path = Path.Combine(MapsFolder, "layout.mindmapar");
-            File.WriteAllText(path, LayoutMap);
+            File.WriteAllText(path, LayoutMap.Replace("</map>", "<node ID=\"s\" TEXT=\"Second\" DESIRED_POSITIONS=\"0;0;0.2\" /></map>"));
             var layout = scene.Get<MindMapLayoutManager>();
 
             scene.Get<MindMapManager>().OpenMap(path);
@@ -66,6 +66,36 @@ namespace MindMap.Tests
             // On screen: the nodes' cores stand at their layout positions; the folded branch's children have none.
             AssertClose(layout.GetNode("a3").LocalPosition, layout.GetNodeCore("a3").transform.localPosition);
             Assert.True(layout.GetNodeCore("b1") == null);
+            // A second tree's root placed overlapping the first: the two push apart until the colliding threshold.
+            Transform first = layout.GetNodeCore("r").transform, second = layout.GetNodeCore("s").transform;
+            Assert.Equal(0.2f, Vector3.Distance(first.position, second.position), 3);
+            Frames(30);
+            Assert.True(first.position.z < 0f && second.position.z > 0.2f && Vector3.Distance(first.position, second.position) >= 0.5f);
+        }
+
+        [Fact]
+        public void AnArrowAtTheScreenEdgePointsToTheTreeOffScreenAsTheButtonCentresEachRoot()
+        {
+            var scene = StartAppWithMaps(("two.mindmapar", "<map version=\"1.0\" name=\"Two trees\">" +
+                "<node ID=\"left\" TEXT=\"Left\" /><node ID=\"right\" TEXT=\"Right\" DESIRED_POSITIONS=\"60;0;0\" /></map>"));
+            OpenListedMap(scene, "Two trees");
+            var editView = scene.Find<EditMindMapMenuView>();
+            var pool = Field<Scripts.Utils.GameObjectPool>(scene.Find<Scripts.UI.MindMapPositionIndicator>(), "_indicatorsPool");
+            // Each shown arrow's turn: 270 on the right edge, 90 on the left.
+            Func<float[]> arrows = () => pool.GetComponentsInChildren<Scripts.UI.MindMapPositionMarker>(false)
+                .Where(m => m.DisplayGraphics).Select(m => Mathf.Round(m.transform.rotation.eulerAngles.z)).ToArray();
+            Transform camera = scene.Camera.transform;
+
+            // The map has opened centred on the left root; each press centres the next root.
+            Click(editView, "_calibrateRotationButton");
+            RunUntil(() => camera.position.x > 59.5f);
+            Frames(10);
+            Assert.Equal(new[] { 90f }, arrows());
+
+            Click(editView, "_calibrateRotationButton");
+            RunUntil(() => camera.position.x < 0.5f);
+            Frames(10);
+            Assert.Equal(new[] { 270f }, arrows());
         }
 
         [Fact]
