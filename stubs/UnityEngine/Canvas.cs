@@ -38,7 +38,7 @@ namespace UnityEngine
         }
 
         // A root overlay canvas covers the screen with one unit per pixel, so its world space is screen space.
-        private void PlaceOverlay()
+        internal void PlaceOverlay()
         {
             if (_renderMode == RenderMode.ScreenSpaceOverlay && transform is RectTransform && transform.parent == null)
             {

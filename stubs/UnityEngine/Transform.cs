@@ -131,6 +131,12 @@ namespace UnityEngine
                 position = worldPosition;
             }
             MarkChanged();
+            // A canvas that becomes a root overlay canvas is placed over the screen, as Unity drives its rect.
+            Canvas canvas = _gameObject.GetComponent<Canvas>();
+            if (canvas != null)
+            {
+                canvas.PlaceOverlay();
+            }
             _gameObject.LifecycleAfterActiveChange(wasActive);
         }
 
