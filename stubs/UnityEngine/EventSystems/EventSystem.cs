@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the current selection with its select/deselect events; no UI hit-testing.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the current selection with its select/deselect events, and UI hit-testing through the enabled raycasters.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -85,10 +85,21 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // There is no UI hit-testing here: nothing is ever under a pointer.
+        /// <summary>Asks each enabled raycaster, then orders the hits as Unity does: higher sorting order first, then the
+        /// deeper (later-drawn) graphic, then the order they were found in.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
+            BaseRaycaster.Enabled.RemoveAll(r => r == null);
+            foreach (BaseRaycaster raycaster in BaseRaycaster.Enabled.ToArray())
+            {
+                if (raycaster.IsActive())
+                {
+                    raycaster.Raycast(eventData, raycastResults);
+                }
+            }
+            raycastResults.Sort((lhs, rhs) => lhs.sortingOrder != rhs.sortingOrder ? rhs.sortingOrder.CompareTo(lhs.sortingOrder)
+                : lhs.depth != rhs.depth ? rhs.depth.CompareTo(lhs.depth) : lhs.index.CompareTo(rhs.index));
         }
 
         public bool IsPointerOverGameObject()
