@@ -197,6 +197,7 @@ namespace Player
             var canvas = canvasObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
             canvasObject.AddComponent<CanvasScaler>();
+            canvasObject.AddComponent<GraphicRaycaster>();
             Root("EventSystem").AddComponent<EventSystem>();
 
             // The classes ServiceLocator registers by type, in its order.
