@@ -145,6 +145,25 @@ namespace MindMap.Tests
         }
 
         [Fact]
+        public void SwipeDownOverTheMindMapPopupClosesItAndTheMapDoesNotPan()
+        {
+            var scene = OpenNewMap();
+            Click(scene.Get<MindMapMenuTitle>(), "_mindMapPopupButton");
+            Frames(2);
+            var camera = scene.Camera.transform;
+            var position = camera.position;
+            // A drag sideways over the popup is no swipe it closes with, and the map under it stays put.
+            Input.QueueDrag(new Vector2(540, 1200), new Vector2(340, 1200), 10);
+            Frames(60);
+            Assert.True(scene.PopupsManager.OpennedPopup is MindMapPopup);
+            // A quick swipe down over it: the finger lifts as the popup starts closing.
+            Input.QueueDrag(new Vector2(540, 1200), new Vector2(540, 900), 2);
+            Frames(30);
+            Assert.Null(scene.PopupsManager.OpennedPopup);
+            Assert.Equal(position, camera.position);
+        }
+
+        [Fact]
         public void BackButtonClosesPopupThenMenuThenMapThenQuitsRecentreAndHelp()
         {
             var scene = OpenMapFile("<node ID=\"1\" TEXT=\"A\" /><node ID=\"2\" TEXT=\"B\" DESIRED_POSITIONS=\"4;1;0\" />");
