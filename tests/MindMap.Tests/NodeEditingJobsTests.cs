@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Player;
-using Scripts.Input;
 using Scripts.Localization;
-using Scripts.MindMap;
 using Scripts.MindMap.Layout;
 using Scripts.UI.Components;
 using Scripts.UI.Menus;
@@ -363,14 +360,14 @@ namespace MindMap.Tests
             Close(scene);
 
             // The next tap opens the simplified menu; its fold button works.
-            Tap(scene.Find<NodeUnpressHandler>(), Layout(scene).GetNodeCore("2"));
+            TapOnScreen(scene, "2");
             Shown<PredefinedRadialPopup>(scene);
             var fold = simple.GetComponentsInChildren<RadialButton>().First(b => b.tooltipText.text == scene.Get<LocalizationManager>()["node_radial_popup_fold"]);
             fold.button.OnPointerClick(new PointerEventData(EventSystem.current));
             Frames(30);
             Assert.True(Layout(scene).GetNode("2").IsFolded);
 
-            Tap(scene.Find<NodeUnpressHandler>(), Layout(scene).GetNodeCore("2"));
+            TapOnScreen(scene, "2");
             Shown<PredefinedRadialPopup>(scene);
             var more = simple.GetComponentsInChildren<RadialButton>().First(b => b.tooltipText.text == scene.Get<LocalizationManager>()["node_radial_popup_more_features"]);
             more.button.OnPointerClick(new PointerEventData(EventSystem.current));
@@ -395,19 +392,11 @@ namespace MindMap.Tests
             return scene;
         }
 
-        /// <summary>Taps the node (a root through the input queue; NodeUnpressHandler opens the node menu), then presses the
-        /// menu's button named by key.</summary>
+        /// <summary>Taps the node through the input queue (NodeUnpressHandler opens the node menu), then presses the menu's
+        /// button named by key.</summary>
         private static void NodeMenu(BuiltScene scene, string nodeId, string key)
         {
-            NodeCore core = Layout(scene).GetNodeCore(nodeId);
-            if (core.Node.IsRoot)
-            {
-                UnityEngine.Input.QueueTap(scene.Camera.WorldToScreenPoint(core.CachedTransform.position));
-            }
-            else
-            {
-                Tap(scene.Find<NodeUnpressHandler>(), core);
-            }
+            TapOnScreen(scene, nodeId);
             var view = Shown<DynamicRadialPopupView>(scene);
             var name = scene.Get<LocalizationManager>()[key];
             var button = view.GetComponentsInChildren<RadialButton>().First(b => b.tooltipText.text == name);
@@ -415,19 +404,19 @@ namespace MindMap.Tests
             Frames(30);
         }
 
-        /// <summary>A released tap on the node as the handler receives it (a tap through the input queue hits the root's
-        /// collider first: with the player's layout the root's box reaches its children's centres).</summary>
-        private static void Tap(UnpressHandlerBase handler, NodeCore node)
-        {
-            handler.GetType().GetMethod("ProcessGameObjectHit", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(handler, new object[] { node.gameObject });
-            Frames(1);
-        }
-
-        /// <summary>A tap through the input queue on the node where the camera shows it.</summary>
+        /// <summary>A tap through the input queue on the node where the camera shows it. A node the camera has left off screen
+        /// is first brought into view as the user would: a drag pans the map (which follows the finger) towards the centre.</summary>
         private static void TapOnScreen(BuiltScene scene, string nodeId)
         {
-            UnityEngine.Input.QueueTap(scene.Camera.WorldToScreenPoint(Layout(scene).GetNodeCore(nodeId).transform.position));
+            Transform node = Layout(scene).GetNodeCore(nodeId).CachedTransform;
+            Func<Vector2> point = () => scene.Camera.WorldToScreenPoint(node.position);
+            var centre = new Vector2(Screen.width, Screen.height) / 2f;
+            if (!new Rect(0f, 0f, Screen.width, Screen.height).Contains(point()))
+            {
+                UnityEngine.Input.QueueDrag((point() + centre) / 2f, centre + (centre - point()) / 2f, 10);
+                RunUntil(() => Vector2.Distance(point(), centre) < Screen.width / 4f, 1500);
+            }
+            UnityEngine.Input.QueueTap(point());
             Frames(2);
         }
 
