@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Player;
 using Scripts.CalsaTo.MobileInputKeyboard;
-using Scripts.Input;
 using Scripts.Localization;
-using Scripts.MindMap;
 using Scripts.MindMap.Layout;
 using Scripts.UI.Components;
 using Scripts.UI.Menus;
@@ -79,12 +76,12 @@ namespace MindMap.Tests
             return scene;
         }
 
-        /// <summary>Taps the node (as NodeUnpressHandler receives it), then the node menu's button named by key.</summary>
+        /// <summary>Taps the node through the input queue where the camera shows it (NodeUnpressHandler opens the node menu),
+        /// then the node menu's button named by key.</summary>
         private static void NodeMenu(BuiltScene scene, string nodeId, string key)
         {
             var node = scene.Get<MindMapLayoutManager>().GetNodeCore(nodeId);
-            typeof(UnpressHandlerBase).GetMethod("ProcessGameObjectHit", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(scene.Find<NodeUnpressHandler>(), new object[] { node.gameObject });
+            UnityEngine.Input.QueueTap(scene.Camera.WorldToScreenPoint(node.CachedTransform.position));
             var view = Shown<DynamicRadialPopupView>(scene);
             var name = scene.Get<LocalizationManager>()[key];
             Tap(view.GetComponentsInChildren<RadialButton>().First(b => b.tooltipText.text == name).button);
