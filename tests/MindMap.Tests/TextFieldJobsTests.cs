@@ -16,8 +16,7 @@ using Xunit;
 
 namespace MindMap.Tests
 {
-    /// <summary>Text fields: the action panel's copy, cut and paste. (Closing a popup with a swipe needs UI hit-testing, which the
-    /// event system stand-in does not do.)</summary>
+    /// <summary>Text fields: the action panel's copy, cut and paste.</summary>
     public class TextFieldJobsTests : SceneTest
     {
         [Fact]
