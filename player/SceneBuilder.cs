@@ -258,6 +258,7 @@ namespace Player
             SceneSettings.AddTagRows(_loader, _prefabs);
             SceneSettings.AttachInputActionPanel(_loader, _prefabs);
             SceneSettings.ConnectOutline(this);
+            SceneSettings.SetTapReach(camera, _loader);
 
             // Scene load: every object is in place and active before the first Awake runs, in scene order.
             _loader.SetActive(true);

@@ -120,6 +120,12 @@ namespace MindMap.Tests
             Assert.Null(selector.RotatioCenter);
             Frames(5);
             Assert.Null(scene.PopupsManager.OpennedPopup);
+
+            // Pinched out past 10 units from the map, a tap still reaches the node.
+            TwoFingers(new Vector2(240, 960), new Vector2(250, 0), new Vector2(840, 960), new Vector2(-250, 0), 10);
+            RunUntil(() => Vector3.Distance(camera.position, root.CachedTransform.position) > 12f, 300);
+            Input.QueueTap(OnScreen(scene, root.CachedTransform.position));
+            RunUntil(() => scene.PopupsManager.OpennedPopup is NodeRadialPopup, 300);
         }
 
         [Fact]
