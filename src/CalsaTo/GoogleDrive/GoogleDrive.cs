@@ -52,6 +52,9 @@ namespace Scripts.CalsaTo.GoogleDrive
                 activity.Call("CancelOpenGoogleDriveFileRequest");
             }
 
+            StopCoroutine(_openFileCoroutine);
+            _openFileCoroutine = null;
+
             if (OnOpenFileCancelledEvent != null)
                 OnOpenFileCancelledEvent();
         }
@@ -98,6 +101,7 @@ namespace Scripts.CalsaTo.GoogleDrive
             Log.Message("[Google Drive] Open file path: " + filePath);
 
             StopCoroutine(_openFileCoroutine);
+            _openFileCoroutine = null;
 
             if (OnOpenFileEvent != null)
                 OnOpenFileEvent(filePath);
