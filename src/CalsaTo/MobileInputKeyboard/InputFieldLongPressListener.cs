@@ -23,9 +23,9 @@ namespace Scripts.CalsaTo.MobileInputKeyboard
 
         public void ListenTo(InputFieldWithCustomKeyboard inputField)
         {
-            // Unsubscribes only when the same field is passed again, so repeated calls never leave
-            // duplicate handlers on it.
-            if (MonoBehaviourUtils.NotNull(_inputField) && object.ReferenceEquals(_inputField, inputField))
+            // Unsubscribes from any previously watched field, so repeated calls never leave
+            // duplicate or stale handlers.
+            if (MonoBehaviourUtils.NotNull(_inputField))
             {
                 StopListeningTo(_inputField);
             }
