@@ -215,6 +215,7 @@ namespace Scripts.Input
                     if (twoFingerTouchPhase == touch.phase)
                     {
                         OnTwoFingerDrag(_twoFingerDragEventData);
+                        twoFingerTouchPhase = TouchPhase.Stationary;
                         break;
                     }
 
