@@ -79,8 +79,10 @@ namespace Scripts.Input
 
         public virtual bool HandleUnpress(PressEventData eventData)
         {
-            // A release is processed only if the press already passed the time and UI checks.
-            return IsAwaitingToProcess && CanHandlePressEvent(eventData) && ProcessPressEvent(eventData);
+            // A release is processed only if the press already passed the time and UI checks; after
+            // the press succeeded, the release is taken without acting again.
+            return IsAwaitingToProcess && CanHandlePressEvent(eventData)
+                   && (_lastPressId == eventData.Id || ProcessPressEvent(eventData));
         }
 
         private bool ProcessPressEvent(PressEventData eventData)
