@@ -123,6 +123,8 @@ public class ARMMSerializer : MindMapSerializerBase
         bool mapOpenedFound = false;
         bool mapClosedFound = false;
 
+        try
+        {
         while (Reader.Read())
         {
             switch (Reader.NodeType)
@@ -187,7 +189,13 @@ public class ARMMSerializer : MindMapSerializerBase
             }
         }
 
-        // An empty stream or one whose map never closes fails here.
+        }
+        catch (XmlException)
+        {
+            return false;
+        }
+
+        // Malformed XML, such as an empty stream or a map that is never closed, is caught above.
         return mapOpenedFound && mapClosedFound;
     }
 
@@ -531,7 +539,7 @@ public class ARMMSerializer : MindMapSerializerBase
     {
         // Components are rounded to two decimals, so positions lose precision on each save.
         // Example: (1.234, 0, -5.5) becomes "1.23;0;-5.5".
-        string formatedTranslation = string.Format("{0:0.##};{1:0.##};{2:0.##}", value.x, value.y, value.z);
+        string formatedTranslation = string.Format(CultureInfo.InvariantCulture, "{0:0.##};{1:0.##};{2:0.##}", value.x, value.y, value.z);
         Writer.WriteAttributeString(name, formatedTranslation);
     }
 
@@ -545,7 +553,7 @@ public class ARMMSerializer : MindMapSerializerBase
             return;
         }
 
-        string formatedTranslation = string.Format("{0:0.##};{1:0.##};{2:0.##}", value.Value.x, value.Value.y, value.Value.z);
+        string formatedTranslation = string.Format(CultureInfo.InvariantCulture, "{0:0.##};{1:0.##};{2:0.##}", value.Value.x, value.Value.y, value.Value.z);
         Writer.WriteAttributeString(name, formatedTranslation);
     }
 
@@ -923,8 +931,8 @@ public class ARMMSerializer : MindMapSerializerBase
 
     /// <summary>
     /// Needs exactly three ';'-separated parts; any parse failure returns the whole default, not a
-    /// partly filled vector. Components are parsed with the current culture, unlike the float
-    /// reader.
+    /// partly filled vector. Components are parsed with the invariant culture, falling back to ','
+    /// as the decimal mark for files written in a comma locale.
     /// </summary>
     protected UnityEngine.Vector3 DeserializeVector3Attribute(string attribute, UnityEngine.Vector3 defaultValue)
     {
@@ -936,9 +944,9 @@ public class ARMMSerializer : MindMapSerializerBase
             string[] stringComponents = deserializedString.Split(new char[] { ';' });
             if (stringComponents.Length == 3)
             {
-                if (!float.TryParse(stringComponents[0], out result.x) 
-                    || !float.TryParse(stringComponents[1], out result.y) 
-                    || !float.TryParse(stringComponents[2], out result.z))
+                if (!TryParseVectorComponent(stringComponents[0], out result.x) 
+                    || !TryParseVectorComponent(stringComponents[1], out result.y) 
+                    || !TryParseVectorComponent(stringComponents[2], out result.z))
                 {
                     result = defaultValue;
                 }
@@ -970,9 +978,9 @@ public class ARMMSerializer : MindMapSerializerBase
             string[] stringComponents = deserializedString.Split(new char[] { ';' });
             if (stringComponents.Length == 3)
             {
-                if (!float.TryParse(stringComponents[0], out result.x)
-                    || !float.TryParse(stringComponents[1], out result.y)
-                    || !float.TryParse(stringComponents[2], out result.z))
+                if (!TryParseVectorComponent(stringComponents[0], out result.x)
+                    || !TryParseVectorComponent(stringComponents[1], out result.y)
+                    || !TryParseVectorComponent(stringComponents[2], out result.z))
                 {
                     return null;
                 }
@@ -988,6 +996,12 @@ public class ARMMSerializer : MindMapSerializerBase
         }
 
         return result;
+    }
+
+    private static bool TryParseVectorComponent(string value, out float result)
+    {
+        return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result)
+            || float.TryParse(value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out result);
     }
 }
 }
