@@ -18,6 +18,10 @@ namespace Scripts.MindMap.Data
         /// </summary>
         private readonly HashSet<string> _imagesToSave = new HashSet<string>();
         /// <summary>
+        /// Written file name per full source path, distinct for sources that share a file name.
+        /// </summary>
+        private readonly Dictionary<string, string> _imageNames = new Dictionary<string, string>();
+        /// <summary>
         /// Collects, per file name from the document, every loaded image that must be repointed
         /// once its resource element is read later in the stream.
         /// </summary>
@@ -53,9 +57,9 @@ namespace Scripts.MindMap.Data
             }
             else
             {
-                // Only the file name is written; loading matches it against the FilePath of the
-                // image_resource element, which is also a bare file name.
-                SerializeAttribute(FilePathAttribute, FileUtils.GetFileName(imageData.FilePath));
+                // Only a file name, distinct per source path, is written; loading matches it against
+                // the FilePath of the image_resource element, which is also a bare file name.
+                SerializeAttribute(FilePathAttribute, GetImageName(imageData.FilePath));
                 if (!_imagesToSave.Contains(imageData.FilePath))
                 {
                     _imagesToSave.Add(imageData.FilePath);
@@ -130,7 +134,7 @@ namespace Scripts.MindMap.Data
                     Writer.WriteStartElement(ElementImageResource);
 
                     SerializeAttribute(SizeAttribute, data.Length);
-                    SerializeAttribute(FilePathAttribute, FileUtils.GetFileName(imageToSave));
+                    SerializeAttribute(FilePathAttribute, GetImageName(imageToSave));
                     Writer.WriteBase64(data, 0, data.Length);
 
                     Writer.WriteEndElement();
@@ -138,6 +142,26 @@ namespace Scripts.MindMap.Data
             }
 
             _imagesToSave.Clear();
+            _imageNames.Clear();
+        }
+
+        private string GetImageName(string filePath)
+        {
+            string name;
+            if (_imageNames.TryGetValue(filePath, out name))
+            {
+                return name;
+            }
+
+            string baseName = FileUtils.GetFileName(filePath);
+            name = baseName;
+            for (int i = 2; _imageNames.ContainsValue(name); i++)
+            {
+                name = Path.GetFileNameWithoutExtension(baseName) + "_" + i + Path.GetExtension(baseName);
+            }
+
+            _imageNames[filePath] = name;
+            return name;
         }
 
         protected override CroppedImageData ReadImageData()
