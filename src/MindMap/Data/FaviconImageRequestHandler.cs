@@ -274,12 +274,19 @@ namespace Scripts.MindMap.Data
                         yield break;
                     }
                     
-                    // An ICO can hold several images; the widest one is used.
-                    IImageEntry biggestImageEntry = GetBiggestImageEntry(parser.ImageEntries);
-                    Texture2D texture = parser.GetTexture(biggestImageEntry, icoBuffer);
-                    if (texture != null)
+                    try
                     {
-                        FillImageRequest(imageRequest, texture, faviconRequestUrl);
+                        // An ICO can hold several images; the widest one is used.
+                        IImageEntry biggestImageEntry = GetBiggestImageEntry(parser.ImageEntries);
+                        Texture2D texture = parser.GetTexture(biggestImageEntry, icoBuffer);
+                        if (texture != null)
+                        {
+                            FillImageRequest(imageRequest, texture, faviconRequestUrl);
+                        }
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogWarning(e);
                     }
                 }
                 else if (responseContentType == HttpContentTypeImageJpeg || responseContentType == HttpContentTypeImagePng)
