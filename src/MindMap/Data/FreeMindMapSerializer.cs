@@ -80,6 +80,8 @@ namespace Scripts.MindMap.Data
 			bool mapElementAlreadyExists = false;
 			bool isMapElementClosed = false;
 
+			try
+			{
 			while (reader.Read())
 			{
 				switch (reader.NodeType)
@@ -140,9 +142,15 @@ namespace Scripts.MindMap.Data
 					}
 				}
 			}
+			}
+			catch (XmlException)
+			{
+				// Malformed XML, such as a map that is never closed or a second root element,
+				// makes the reader throw, which also returns false.
+				return false;
+			}
 
-			// An empty stream or a map that is never closed ends the loop with one of these flags
-			// still false.
+			// A document that ends without a closed map element leaves one of these flags false.
 			return mapElementAlreadyExists && isMapElementClosed;
 		}
 
