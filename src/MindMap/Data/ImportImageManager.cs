@@ -494,8 +494,8 @@ namespace Scripts.MindMap.Data
 
 		private void RegisterRequest(ImportImageRequest importRequest)
 		{
-			// The first request for an id creates an empty list without adding itself; the request
-			// that starts the load is notified directly, and only later duplicates join the list.
+			// Every request joins the list for its id; the request that starts the load is notified
+			// directly and skipped when the list is notified.
 			if (_importRequests.TryGetValue(importRequest.ImageId, out List<ImportImageRequest> requests))
 			{
 				requests.Add(importRequest);
@@ -503,6 +503,7 @@ namespace Scripts.MindMap.Data
 			else
 			{
 				requests = new List<ImportImageRequest>();
+				requests.Add(importRequest);
 				_importRequests.Add(importRequest.ImageId, requests);
 			}
 		}
@@ -555,7 +556,7 @@ namespace Scripts.MindMap.Data
 				{
 					foreach (ImportImageRequest request in requests)
 					{
-						if (request.OnLoadingCompleted != null)
+						if (request != importRequest && request.OnLoadingCompleted != null)
 						{
 							request.IsLoaded = true;
 							request.ImportProgress = 1;
@@ -602,6 +603,10 @@ namespace Scripts.MindMap.Data
 				for (int i = 0; i < requests.Count; i++)
 				{
 					ImportImageRequest request = requests[i];
+					if (request == importRequest)
+					{
+						continue;
+					}
 					request.ImportError = importRequest.ImportError;
 					request.OnLoadingFailed?.Invoke(request);
 				}
