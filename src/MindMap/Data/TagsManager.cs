@@ -34,8 +34,12 @@ namespace Scripts.MindMap.Data
             foreach (var tagName in tags)
             {
                 // Gives the union over all tags; a tag with no nodes returns null from the
-                // single-tag overload.
-                nodeIds.UnionWith(GetNodeIds(tagName));
+                // single-tag overload and is skipped.
+                var tagNodeIds = GetNodeIds(tagName);
+                if (tagNodeIds != null)
+                {
+                    nodeIds.UnionWith(tagNodeIds);
+                }
             }
 
             return nodeIds;
