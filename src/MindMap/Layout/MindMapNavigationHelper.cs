@@ -141,7 +141,7 @@ namespace Scripts.MindMap.Layout
 		private IEnumerator Restart()
 		{
 			this.RecalculateMeshSize(NearClipPlaneRestartValue, FarClipPlaneRestartValue);
-			yield return null;
+			yield return new WaitForFixedUpdate();
 			this.RecalculateMeshSize(this._mindMapCamera.CachedCamera.nearClipPlane, this._mindMapCamera.CachedCamera.farClipPlane);
 			this.IsRestarting = false;
 		}
