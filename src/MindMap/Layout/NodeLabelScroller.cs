@@ -69,6 +69,16 @@ namespace Scripts.MindMap.Layout
                 _scrollerCoroutine = null;
             }
 
+            if (!string.IsNullOrEmpty(_scrollingNodeId))
+            {
+                _nodeStatesManager.RemoveState(_scrollingNodeId, _selectedNodeState);
+                var node = _mindMapLayoutManager.GetNode(_scrollingNodeId);
+                if (node != null)
+                {
+                    _mindMapLayoutManager.UpdateNodeGrpahics(node);
+                }
+            }
+
             _scrollingNodeId = null;
         }
 
