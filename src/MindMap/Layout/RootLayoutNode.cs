@@ -55,14 +55,17 @@ namespace Scripts.MindMap.Layout
 
                 foreach (LayoutNode node in nodes)
                 {
-                    // A duplicate id gives zero here and still increments, so only a jump past the
+                    // A duplicate id falls below the counter and is skipped, so only a jump past the
                     // counter ends the scan.
                     if (node.ColorId - colorId > 0)
                     {
                         break;
                     }
 
-                    colorId++;
+                    if (node.ColorId == colorId)
+                    {
+                        colorId++;
+                    }
                 }
 
                 return colorId;
