@@ -29,15 +29,12 @@ namespace Scripts.MindMap.Layout
         {
             Vector3[] vertices = mesh.vertices;
 
-            // This value is radius squared times pi, used as the divisor from x to angle.
-            var circumference = _circleRadius * _circleRadius * Mathf.PI;
-
             for (var i = 0; i < vertices.Length; i++)
             {
                 var vert = vertices[i];
 
-                // With radius 2 the divisor is about 12.57, so x = 12.57 maps to 1 radian.
-                var angle = vert.x / circumference;
+                // With radius 2 the divisor is 2, so x = 2 maps to 1 radian.
+                var angle = vert.x / _circleRadius;
                 vert.x = Mathf.Sin(angle) * _circleRadius;
                 vert.z = -Mathf.Cos(angle) * _circleRadius;
                 vertices[i] = vert;
