@@ -46,7 +46,8 @@ namespace Scripts.MindMap.Layout
             {
                 _anchorTransform = null;
             }
-            // Lerp 1 snaps to the target on setup; per-frame updates use 0.
+            // Lerp 1 snaps to the target on setup; per-frame updates move by the serialized factor per
+            // second.
             UpdateLayout(1f);
         }
 
@@ -61,14 +62,14 @@ namespace Scripts.MindMap.Layout
 
         public void UpdateLayout()
         {
-            UpdateLayout(0f);
+            UpdateLayout(_positionLerpFactor * Time.deltaTime);
         }
 
         public void UpdateLayout(float lerp)
         {
             // Places directly at layout position without anchor handling when in the editor or in
             // these connection states.
-            if (Application.isEditor || _arCoreManager.IsPermissionsGranted || !_arCoreManager.IsConnected || !_arCoreManager.IsMotionTrackingEnabled)
+            if (Application.isEditor || !_arCoreManager.IsPermissionsGranted || !_arCoreManager.IsConnected || !_arCoreManager.IsMotionTrackingEnabled)
             {
                 CachedTransform.position = Root.LocalLayoutPosition;
             }
@@ -87,8 +88,12 @@ namespace Scripts.MindMap.Layout
                     CreateAnchor();
                 }
 
-                // Assumes CreateAnchor succeeded; if it returned null, _anchorTransform is not set
-                // here.
+                // Keeps the last position when no anchor could be created.
+                if (!IsAnchorInitialized)
+                {
+                    return;
+                }
+
                 CachedTransform.position = Vector3.Lerp(CachedTransform.position, _anchorTransform.position - _initialAnchorPosition + Root.LocalLayoutPosition, lerp);
             }
             CachedTransform.rotation = Quaternion.Euler(Root.Rotation);
