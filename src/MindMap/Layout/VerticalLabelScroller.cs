@@ -88,7 +88,7 @@ namespace Scripts.MindMap.Layout
             float lastCharHeight = -1;
             float bottomY = 0;
 
-            for (int i = 0; i < _textToScroll.textInfo.characterInfo.Length; i++)
+            for (int i = 0; i < _textToScroll.textInfo.characterCount; i++)
             {
                 TMP_CharacterInfo characterInfo = _textToScroll.textInfo.characterInfo[i];
                 // Invisible characters are skipped, as are repeats of the previous vertex index.
