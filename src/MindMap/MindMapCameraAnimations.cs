@@ -88,11 +88,13 @@ namespace Scripts.MindMap
             // Only reached after Finish, because stopping the coroutine skips this block. The
             // check below is therefore always true here.
             PlayingAnimation.IsPlaying = false;
+            Coroutine runningCoroutine = _animationCoroutine;
             if (PlayingAnimation.IsFinished)
             {
                 OnAnimationFinishedEvent?.Invoke();
             }
-            PlayingAnimation = null;
+            if (_animationCoroutine == runningCoroutine)
+                PlayingAnimation = null;
         }
 
         private void StopCurrentAnimation()
