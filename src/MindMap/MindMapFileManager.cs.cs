@@ -526,7 +526,7 @@ namespace Scripts.MindMap
             resourcesManager.DeleteUnusedImages();
         }
 
-        public void SaveNewMap(SaveData data)
+        public bool SaveNewMap(SaveData data)
         {
             try
             {
@@ -542,10 +542,13 @@ namespace Scripts.MindMap
                 {
                     serializer.Serialize(data.map, stream, new JobData());
                 }
+
+                return true;
             }
             catch (Exception e)
             {
                 Log.Exception(e);
+                return false;
             }
         }
 

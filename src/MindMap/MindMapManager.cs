@@ -220,7 +220,13 @@ namespace Scripts.MindMap
 				nodeData.data.Text = _localizationManager[nodeData.data.Text];
 			}
 
-			_mindMapFileManager.SaveNewMap(map);
+			if (!_mindMapFileManager.SaveNewMap(map))
+			{
+				MessagePopup errorPopup = new MessagePopup(_localizationManager["message_popup_failed_to_create_mind_map"]);
+				_popupsManager.RequestShowPopup(errorPopup);
+				return null;
+			}
+
 			_eventDispatcher.DispatchMindMapCreated();
 			return map;
 		}

@@ -29,7 +29,10 @@ namespace Scripts.UI.Components
             if (UserSaveDataManager.FirstTimeFlowTimes == 0 && !NativeUtils.IsApplicationOpeningContent)
             {
                 var data = _mindMapManager.CreateNewMap(_newMindMapName);
-                _mindMapManager.OpenMap(data);
+                if (data != null)
+                {
+                    _mindMapManager.OpenMap(data);
+                }
             }
 	    }
     }

@@ -132,6 +132,11 @@ namespace Scripts.UI.Menus
 		private void OnNewMindmapNameEntered(string mindMapName)
 		{
 			var saveData = _mindMapManager.CreateNewMap(mindMapName);
+			if (saveData == null)
+			{
+				return;
+			}
+
 			if (_permissionsManager.ShouldRequestARPermissions)
 			{
 				_permissionsManager.RequestARPermissions(result => { OpenSaveData(saveData); });
