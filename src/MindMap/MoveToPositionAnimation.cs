@@ -32,9 +32,9 @@ namespace Scripts.MindMap
 
         public override void Tick(Transform animationsTransform, Transform cameraTransform)
         {
-            Vector3 cameraPos = cameraTransform.position;
-            // Lerps from the camera's position but writes the rig position, so the camera-to-rig
-            // offset shifts the result.
+            Vector3 cameraPos = animationsTransform.position;
+            // Lerps from the rig's position and writes the rig position, so the camera-to-rig
+            // offset does not shift the result.
             Vector3 position = Vector3.Lerp(cameraPos, MoveToPosition, LerpFactor * Time.deltaTime);
             if (Vector3.Distance(position, MoveToPosition) < 0.01f)
             {
