@@ -63,7 +63,7 @@ namespace Scripts.MindMap
         /// <summary>
         /// Returns false and clears everything for a null or empty key. A new key reruns the search
         /// from scratch, while the same key after an undo, redo or executed command re-searches
-        /// without resetting the position.
+        /// without resetting the position unless it is past the new results.
         /// </summary>
         private bool UpdateSearchKey(string key)
         {
@@ -80,8 +80,14 @@ namespace Scripts.MindMap
             }
             else if (_isMindMapChanged)
             {
+                ClearCurrentSelectedTextVisual();
                 DisableVisuals();
                 Search(key);
+                if (_currentIndex >= _findResults.Length)
+                {
+                    _currentIndex = -1;
+                    _matchIndex = -1;
+                }
             }
 
             return true;
@@ -213,6 +219,7 @@ namespace Scripts.MindMap
             }
 
             // All nodes are changed in one command so a single undo restores every replaced text.
+            ClearCurrentSelectedTextVisual();
             var command = new ReplaceAllTextInNodesCommand(nodeIds, oldText, newText);
             _mindMapCommander.Execute(command);
 
