@@ -129,7 +129,10 @@ namespace Scripts.MindMap
             // The node is looked up again by ID so graphics update on the node currently in the
             // layout.
             LayoutNode actualNode = _layoutManager.GetNode(node.ID);
-            _layoutManager.UpdateNodeAndChildrenGraphics(actualNode);
+            if (actualNode != null)
+            {
+                _layoutManager.UpdateNodeAndChildrenGraphics(actualNode);
+            }
 
             // Invalidated so a repeated cancel does nothing.
             data.IsValid = false;
