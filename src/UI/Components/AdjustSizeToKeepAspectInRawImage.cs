@@ -40,15 +40,15 @@ namespace Scripts.UI.Components
                 var containerAspect = containerSize.y / containerSize.x;
                 var finalAspect = Mathf.Min (aspect, containerAspect);
                 // With a 1000x800 container: containerAspect 0.8, height 1000*0.5625=562.5, width
-                // 1000*min(1, 1.2375)=1000.
-                size = new Vector2(containerSize.x * Mathf.Min(1f, 1f - (aspect - containerAspect)), containerSize.x * finalAspect );
+                // 562.5/0.5625=1000.
+                size = new Vector2((containerSize.x * finalAspect) / aspect, containerSize.x * finalAspect );
             }
             else
             {
                 var aspect = ((float)texture.width / (float)texture.height);
                 var containerAspect = containerSize.x / containerSize.y;
                 var finalAspect = Mathf.Min (aspect, containerAspect);
-                size = new Vector2(containerSize.y * finalAspect, containerSize.y * Mathf.Min(1f, 1f - (aspect - containerAspect)) );
+                size = new Vector2(containerSize.y * finalAspect, (containerSize.y * finalAspect) / aspect );
             }
             CachedRectTransform.SetSize (size);
         }
