@@ -21,7 +21,7 @@ namespace Scripts.UI.Components
 	        }
 	        // Keeps the button's existing local transform values, unlike the error message
 	        // placeholder, which resets them.
-	        menu.CachedTransform.SetParent(CachedTransform);
+	        menu.CachedTransform.SetParent(CachedTransform, false);
             menu.gameObject.SetActive(true);
 	    }
     }
