@@ -91,8 +91,8 @@ namespace Scripts.UI.Components.OptimizedLayout
 
 		private void Awake()
 		{
-			// The comparer is static and shared, so the last layout to wake sets the direction for
-			// all instances.
+			// The comparer is static and shared, so its direction is also set again before each
+			// search.
 			OffsetComparer.ScrollViewDirection = Direction;
 			ScrollRect.onValueChanged.AddListener(OnScrollRectValueChanged);
 			Content = ScrollRect.content;
@@ -522,6 +522,7 @@ namespace Scripts.UI.Components.OptimizedLayout
 
 		public int GetItemLayoutIndexByPositionInLayout(float positionInLayout)
 		{
+			OffsetComparer.ScrollViewDirection = Direction;
 			int index = Array.BinarySearch(_itemsLayoutDataBuffer, 0, _itemsInLayoutDataBufferCount, positionInLayout, OffsetComparer);
 		
 			if (index < 0)
