@@ -61,10 +61,12 @@ namespace Scripts.UI.Components
 			
 			var maxDepth = raycastResults[0];
 
-			// Only the hit with the greatest depth decides whether the press was inside the popup.
+			// Only the topmost hit decides whether the press was inside the popup; results arrive
+			// sorted topmost first, so depth is compared only among hits of the same raycaster and sorting.
 			foreach (var hit in raycastResults)
 			{
-				if (maxDepth.depth < hit.depth)
+				if (hit.module == maxDepth.module && hit.sortingLayer == maxDepth.sortingLayer
+					&& hit.sortingOrder == maxDepth.sortingOrder && maxDepth.depth < hit.depth)
 				{
 					maxDepth = hit;
 				}
