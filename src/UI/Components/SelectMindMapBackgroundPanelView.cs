@@ -47,12 +47,12 @@ namespace Scripts.UI.Components
                 return;
             }
 
-            // The sibling index includes the add button at index 3, so positions after it are
+            // The sibling index includes the add button, so positions after it are
             // shifted down by one to get the position in the list of images.
             var swappedToIndex = draggableItem.DragTransform.GetSiblingIndex();
             
             // last item is not taken into account by switch method, hence decrese swap index by one
-            if (swappedToIndex > 3)
+            if (swappedToIndex > _addNewBackgroundButton.CachedRectTransform.GetSiblingIndex())
                 --swappedToIndex;
             
             _controller.OnBackgroundItemsOrderChanged(swappedItem.BackgroundImageData, swappedToIndex);
@@ -69,12 +69,12 @@ namespace Scripts.UI.Components
         #region Events
 
         /// <summary>
-        /// Any swap can move the add button, so it is put back at index 3 after every swap.
+        /// Any swap can move the add button, so it is put back at the end after every swap.
         /// </summary>
         private void OnItemsSwapped(IDraggableItem draggableItem)
         {
             // add new elements button should always be last
-            _addNewBackgroundButton.CachedRectTransform.SetSiblingIndex(3);
+            _addNewBackgroundButton.CachedRectTransform.SetAsLastSibling();
         }
 
         #endregion
@@ -129,7 +129,7 @@ namespace Scripts.UI.Components
             foreach (var kvp in _cachedSortedList)
                 kvp.Value.CachedTransform.SetSiblingIndex(kvp.Key);
 
-            _addNewBackgroundButton.CachedTransform.SetSiblingIndex(3);
+            _addNewBackgroundButton.CachedTransform.SetAsLastSibling();
             _addNewBackgroundButton.Init(_controller.AddNewBackgroundButtonData);
         }
 
@@ -157,7 +157,7 @@ namespace Scripts.UI.Components
             // contiguous ahead of the add button.
             item.CachedTransform.SetAsLastSibling();
             _itemsPool.ReturnItem(item.CachedTransform);
-            _addNewBackgroundButton.CachedRectTransform.SetSiblingIndex(3);
+            _addNewBackgroundButton.CachedRectTransform.SetAsLastSibling();
             
             // Interrupt the drag before unregistering, so the manipulator does not keep a
             // reference to an item that is back in the pool.
