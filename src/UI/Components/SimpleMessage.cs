@@ -72,6 +72,10 @@ namespace Scripts.UI.Components
             // Passing null means the message stays until Hide is called; any earlier condition is
             // replaced.
             _shouldHideMessage = hideMessageCondition;
+            if (_localizationManager == null)
+            {
+                _localizationManager = ServiceLocator.Resolve<LocalizationManager>();
+            }
             _label.text = _localizationManager[localizationKey];
             _messageContainer.SetActive(true);
         }
