@@ -19,7 +19,7 @@ namespace Scripts.UI.Components
                 return;
             }
 
-            simpleMessage.CachedTransform.SetParent(CachedTransform);
+            simpleMessage.CachedTransform.SetParent(CachedTransform, false);
             simpleMessage.gameObject.SetActive(true);
         }
 
