@@ -103,7 +103,7 @@ namespace Scripts.UI.Components
             lastCharacter.vertexIndex = -1;
         
             TMP_TextInfo textInfo = _label.textInfo;
-            int characterCount = textInfo.characterInfo.Length;
+            int characterCount = textInfo.characterCount;
 
             for (int i = 0; i < characterCount; i++)
             {
