@@ -148,7 +148,7 @@ namespace Scripts.UI
                 
                 // The arrows are hidden while the navigation helper restarts, and the setter runs
                 // only on change.
-                if (indicator.DisplayGraphics != _mindMapNavigationHelper.IsRestarting)
+                if (indicator.DisplayGraphics == _mindMapNavigationHelper.IsRestarting)
                     indicator.DisplayGraphics = !_mindMapNavigationHelper.IsRestarting;
             }
         }
@@ -156,15 +156,15 @@ namespace Scripts.UI
         public void Initialize()
         {
             Clear();
-            // Every root starts as visible with a hidden marker; the reboot then reports the real
-            // visibility through the events.
+            // Every root starts as not visible with a hidden marker; the reboot then reports the
+            // visible trees through the events.
             foreach (var rootNode in _mindMapLayoutManager.RootNodes)
             {
                 var treeData = new VisibleTreeData()
                 {
                     Root = rootNode,
                     RootNodeId = rootNode.ID,
-                    IsVisible = true,
+                    IsVisible = false,
                     VisibleNodesCount = 0
                 };
 
