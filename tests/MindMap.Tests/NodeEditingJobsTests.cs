@@ -327,8 +327,8 @@ namespace MindMap.Tests
             Shown<EditHyperlinksPopupView>(scene);
             Click(links, "_confirmButton");
             Frames(30);
-            Assert.Equal(new[] { "example.org/a" }, Layout(scene).GetNode("4").Hyperlinks);
-            Assert.Equal("example.org/a", (string)SavedNode("B").Attribute("hyperlinks_0"));
+            Assert.Equal(new[] { "https://example.org/a" }, Layout(scene).GetNode("4").Hyperlinks);
+            Assert.Equal("https://example.org/a", (string)SavedNode("B").Attribute("hyperlinks_0"));
             UndoRedo(scene, () => Assert.Empty(Layout(scene).GetNode("4").Hyperlinks), () => Assert.Single(Layout(scene).GetNode("4").Hyperlinks));
 
             Buy();
@@ -337,17 +337,17 @@ namespace MindMap.Tests
             var items = (WebLinkItem[])Field(links, "_webLinkItems");
             Click(items[0], "EditButton");
             var edit = Shown<AddWebLinkPopupView>(scene);
-            Type(edit, "_inputField", "example.org/c");
+            Visit(scene, edit, "example.org/c", "change");
             Click(edit, "_actionButton");
             Shown<EditHyperlinksPopupView>(scene);
             Click(items[1], "RemoveButton");
             Click(links, "_confirmButton");
             Frames(30);
-            Assert.Equal(new[] { "example.org/c" }, Layout(scene).GetNode("4").Hyperlinks);
-            Assert.Equal("example.org/c", (string)SavedNode("B").Attribute("hyperlinks_0"));
+            Assert.Equal(new[] { "https://example.org/c" }, Layout(scene).GetNode("4").Hyperlinks);
+            Assert.Equal("https://example.org/c", (string)SavedNode("B").Attribute("hyperlinks_0"));
             Assert.Null(SavedNode("B").Attribute("hyperlinks_1"));
-            UndoRedo(scene, () => Assert.Equal(new[] { "example.org/a" }, Layout(scene).GetNode("4").Hyperlinks),
-                () => Assert.Equal(new[] { "example.org/c" }, Layout(scene).GetNode("4").Hyperlinks));
+            UndoRedo(scene, () => Assert.Equal(new[] { "https://example.org/a" }, Layout(scene).GetNode("4").Hyperlinks),
+                () => Assert.Equal(new[] { "https://example.org/c" }, Layout(scene).GetNode("4").Hyperlinks));
         }
 
         [Fact]
@@ -485,9 +485,20 @@ namespace MindMap.Tests
         {
             Click(links, "_addHyperlinkButton");
             var add = Shown<AddWebLinkPopupView>(scene);
-            Type(add, "_inputField", url);
+            Visit(scene, add, url, "add");
             Click(add, "_actionButton");
             Shown<EditHyperlinksPopupView>(scene);
+        }
+
+        /// <summary>A typed URL is first offered for a visit; once visited, the button keeps the link.</summary>
+        private static void Visit(BuiltScene scene, AddWebLinkPopupView view, string url, string keepKey)
+        {
+            Type(view, "_inputField", url);
+            var label = (TextMeshProUGUI)Field(view, "_actionButtonText");
+            var localization = scene.Get<LocalizationManager>();
+            Assert.Equal(localization["visit"], label.text);
+            Click(view, "_actionButton");
+            Assert.Equal(localization[keepKey], label.text);
         }
 
         /// <summary>The action menu shown by the node.</summary>

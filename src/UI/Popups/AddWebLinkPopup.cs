@@ -157,7 +157,7 @@ namespace Scripts.UI.Popups
             else
             {
                 _actionButtonState = _isUrlRegex.IsMatch(url)
-                    ? ActionButtonState.Add
+                    ? ActionButtonState.Visit
                     : ActionButtonState.Search;
             }
 
