@@ -34,6 +34,7 @@ namespace Scripts.UI.Popups
             
             _voiceInputButton.VoiceInputNotSupportedPrompt = _controller.VoiceInputNotSupportedPrompt;
             _voiceInputButton.VoiceInputPrompt = _controller.VoiceInputPrompt;
+            _voiceInputButton.gameObject.SetActive(_controller.ShouldShowVoiceInput);
             _titleText.text = _controller.TitleText;
         }
 
