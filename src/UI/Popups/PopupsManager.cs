@@ -114,10 +114,12 @@ namespace Scripts.UI.Popups
         public void TerminateAllPopups(Popups popupType)
         {
             // The visible popup is checked on its own because it is not in _openedPopups.
+            bool visibleTerminated = false;
             if (OpennedPopup != null && OpennedPopup.PopupType == popupType)
             {
                 TerminatePopup(OpennedPopup);
                 OpennedPopup = null;
+                visibleTerminated = true;
             }
             // Iterating backwards keeps indices valid while removing.
             for (int i = _openedPopups.Count - 1; i >= 0; i--)
@@ -128,6 +130,13 @@ namespace Scripts.UI.Popups
                     TerminatePopup(popup);
                     _openedPopups.RemoveAt(i);
                 }
+            }
+            // The most recent remaining covered popup is shown again when the visible one was terminated.
+            if (visibleTerminated && _openedPopups.Count > 0)
+            {
+                var reactivatedPopup = _openedPopups[_openedPopups.Count - 1];
+                _openedPopups.RemoveAt(_openedPopups.Count - 1);
+                ShowPopup(reactivatedPopup);
             }
         }
 
