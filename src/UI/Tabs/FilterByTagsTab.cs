@@ -110,6 +110,8 @@ namespace Scripts.UI.Tabs
                 {
                     OnNumbeOfSelectedTagsChangedEvent();
                 }
+
+                _view.CanConfirm = CanConfirm;
             }
         }
 
