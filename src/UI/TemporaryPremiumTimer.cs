@@ -94,6 +94,7 @@ namespace Scripts.UI
             // premium expires, which ends this stream.
             Observable.EveryUpdate()
                 .TakeWhile(_ => IsTimerActivated)
+                .TakeUntilDisable(this)
                 .Subscribe(
                     _ =>
                     {
