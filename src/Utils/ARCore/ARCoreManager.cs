@@ -51,7 +51,7 @@ namespace Scripts.Utils.ARCore
             {
                 UserSaveDataManager.IsMotionTrackingEnabled = value;
 
-                _motionTracker.IsMotionTrackingEnabled = value;
+                _motionTracker.IsMotionTrackingEnabled = IsMotionTrackingEnabled;
                 _motionTracker.Update();
             }
         }
@@ -64,7 +64,7 @@ namespace Scripts.Utils.ARCore
             {
                 _isMotionTrackingTemporaryDisabled = value;
 
-                _motionTracker.IsMotionTrackingEnabled = !value;
+                _motionTracker.IsMotionTrackingEnabled = IsMotionTrackingEnabled;
                 _motionTracker.Update();
             }
         }
@@ -197,7 +197,10 @@ namespace Scripts.Utils.ARCore
             try
             {
                 anchor = Session.CreateAnchor(new Pose(position, rotation), null);
-                _activeAnchors.Add(anchor);
+                if (anchor != null)
+                {
+                    _activeAnchors.Add(anchor);
+                }
             }
             catch (Exception e)
             {
