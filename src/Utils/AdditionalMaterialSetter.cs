@@ -13,11 +13,11 @@ namespace Scripts.Utils
         private Transform _cachedTransform;
 
         /// <summary>
-        /// Rescans when it has never scanned or when there are more cached renderers than this
-        /// transform's direct children plus itself.
+        /// Rescans when it has never scanned or when this transform's direct children plus itself
+        /// outnumber the cached renderers.
         /// </summary>
         private bool ShouldUpdateMaterials => _additionalRenderers == null
-                                              || _cachedTransform.childCount + 1 < _additionalRenderers.Length;
+                                              || _cachedTransform.childCount + 1 > _additionalRenderers.Length;
 
         protected void Awake()
         {
