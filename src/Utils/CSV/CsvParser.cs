@@ -38,8 +38,8 @@ namespace Scripts.Utils.CSV
             var lastTokenType = TokenType.EOL;
              
             foreach (var token in _tokenizer) {
-                // A field counts as quoted only when a quote is the first token of a line.
-                if (lastTokenType == TokenType.EOL && token.Type == TokenType.Quote && result.Length == 0) {
+                // A field counts as quoted only when a quote is the first token of a field.
+                if ((lastTokenType == TokenType.EOL || lastTokenType == TokenType.Comma) && token.Type == TokenType.Quote && result.Length == 0) {
                     enquotedString = true;
                 }
                  
