@@ -13,8 +13,8 @@ namespace Scripts.Utils
     {
         private const string RegExFileExtensionPattern = @"\.[^\./]+$";
         private const string RegExUniqueFileName = @"(\([\d]+\))(\.[^\./]+)?$";
-        private const string RegExValidFileNamePattern = "^[^<>:\\\"/\\|?*]+$";
-        private const string RegExMatchInvalidFileNameSymbols = "[<>:\\\"/\\|?*]";
+        private const string RegExValidFileNamePattern = "^[^<>:\\\"/\\\\|?*]+$";
+        private const string RegExMatchInvalidFileNameSymbols = "[<>:\\\"/\\\\|?*]";
         
         /// <summary>
         /// Read once at class initialization, so this class must first be touched on the main
