@@ -7,7 +7,7 @@ namespace Scripts.Utils.ImageFiles
     {
         private const int BitmapInfoHeaderBytes = 40;
         /// <summary>
-        /// Copies the entry's pixel bytes straight into the texture after the info header. Returns
+        /// Copies the entry's pixel bytes into the texture after the info header. Returns
         /// null for an unsupported depth, compression or sizes outside the data.
         /// </summary>
         public override Texture2D ExtractTexture(byte[] data, IcoImageEntry imageEntry)
@@ -69,6 +69,16 @@ namespace Scripts.Utils.ImageFiles
 
             var imageBytes = new byte[bitmapInfoHeader.ImageSizeInBytes];
             Array.ConstrainedCopy(data, imageEntry.ImageDataOffsetFromFileBeginning + bitmapInfoHeader.HeaderSize, imageBytes, 0, imageBytes.Length);
+
+            if (imageEntry.BitsPerPixel == 24)
+            {
+                for (var i = 0; i + 2 < imageBytes.Length; i += 3)
+                {
+                    var blue = imageBytes[i];
+                    imageBytes[i] = imageBytes[i + 2];
+                    imageBytes[i + 2] = blue;
+                }
+            }
 
             texture.LoadRawTextureData(imageBytes);
             texture.Apply();
