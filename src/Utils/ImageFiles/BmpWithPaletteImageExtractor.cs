@@ -53,10 +53,10 @@ namespace Scripts.Utils.ImageFiles
             // ceil(40/32) = 2, so 8 bytes.
             var bytesPerRow = Mathf.CeilToInt(imageEntry.BitsPerPixel * imageEntry.Width / 32f) * 4;
             var bytesPerColorData = bytesPerRow * imageEntry.Height;
-            // The mask follows the colour data; each mask row is width/8 bytes padded up to 4.
-            // Example: width 16 gives 2, padded to 4.
+            // The mask follows the colour data; each mask row is width/8 bytes, rounded up, padded
+            // up to 4. Example: width 16 gives 2, padded to 4.
             var alphaMaskCurrentIndex = paletteCurrentIndex + bytesPerColorData;
-            var bytesPerAlphaMaskRow = bitmapInfoHeader.BitmapWidthInPixels / 8;
+            var bytesPerAlphaMaskRow = (bitmapInfoHeader.BitmapWidthInPixels + 7) / 8;
             bytesPerAlphaMaskRow += (4 - bytesPerAlphaMaskRow % 4) % 4;
             // Checks the last mask byte the loops will read. The colour data lies before the mask,
             // so it is covered too. Zero width or height skips both the check and the loops.
