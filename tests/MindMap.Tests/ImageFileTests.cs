@@ -68,17 +68,32 @@ namespace MindMap.Tests
                 paletted.AddRange(new byte[] { 0x00, 0x01, 0, 0 });
             }
 
-            var file = new List<byte> { 0, 0, 1, 0, 2, 0 };
-            var offset = 6 + 2 * 16;
+            var trueColour24 = BitmapInfo(4, 1, 24);
+            // Blue-green-red bytes: red, green, blue, white; then the AND mask.
+            trueColour24.AddRange(new byte[] { 0, 0, 255, 0, 255, 0, 255, 0, 0, 255, 255, 255, 0, 0, 0, 0 });
+
+            var narrow = BitmapInfo(4, 2, 4);
+            narrow.AddRange(new byte[] { 0, 0, 0, 0, 0, 0, 255, 0 });
+            narrow.AddRange(new byte[14 * 4]);
+            narrow.AddRange(new byte[] { 0x11, 0x11, 0, 0, 0x11, 0x11, 0, 0 });
+            // Mask rows of one byte padded to four: only the first pixel of the top row is masked out.
+            narrow.AddRange(new byte[] { 0, 0, 0, 0, 0x80, 0, 0, 0 });
+
+            var file = new List<byte> { 0, 0, 1, 0, 4, 0 };
+            var offset = 6 + 4 * 16;
             file.AddRange(DirectoryEntry(2, 2, 32, trueColour.Count, offset));
-            file.AddRange(DirectoryEntry(16, 16, 4, paletted.Count, offset + trueColour.Count));
+            file.AddRange(DirectoryEntry(16, 16, 4, paletted.Count, offset += trueColour.Count));
+            file.AddRange(DirectoryEntry(4, 1, 24, trueColour24.Count, offset += paletted.Count));
+            file.AddRange(DirectoryEntry(4, 2, 4, narrow.Count, offset + trueColour24.Count));
             file.AddRange(trueColour);
             file.AddRange(paletted);
+            file.AddRange(trueColour24);
+            file.AddRange(narrow);
             var bytes = file.ToArray();
 
             var parser = new IcoFileParser();
             Assert.True(parser.ParseFileConfiguration(bytes));
-            Assert.Equal(2, parser.ImageEntries.Length);
+            Assert.Equal(4, parser.ImageEntries.Length);
 
             var first = parser.GetTexture(parser.ImageEntries[0], bytes);
             Assert.Equal(2, first.width);
@@ -92,15 +107,23 @@ namespace MindMap.Tests
             Assert.Equal(new Color32(0, 0, 0, 255), Pixel(second, 1, 5));
             Assert.Equal(0, Pixel(second, 15, 5).a);
 
+            var third = parser.GetTexture(parser.ImageEntries[2], bytes);
+            Assert.Equal(new Color32(255, 0, 0, 255), Pixel(third, 0, 0));
+            Assert.Equal(new Color32(0, 0, 255, 255), Pixel(third, 2, 0));
+
+            var fourth = parser.GetTexture(parser.ImageEntries[3], bytes);
+            Assert.Equal(new Color32(255, 0, 0, 255), Pixel(fourth, 0, 0));
+            Assert.Equal(0, Pixel(fourth, 0, 1).a);
+
             Assert.False(new IcoFileParser().ParseFileConfiguration(new byte[] { 0, 0, 2, 0, 1, 0 }));
         }
 
         [Fact]
         public void CsvParserReadsQuotedEscapedAndMultiLineFields()
         {
-            var fields = new CsvParser("key,\"Hello, world\"\nsay,\"a \"\"b\"\" c\"\n\"two\nlines\",last").ToList();
+            var fields = new CsvParser("key,\"Hello, world\"\nsay,\"a \"\"b\"\" c\"\n\"two\nlines\",last\nnext,\"three\nlines\"").ToList();
 
-            Assert.Equal(new[] { "key", "Hello, world", "say", "a \"b\" c", "two" + Environment.NewLine + "lines", "last" }, fields);
+            Assert.Equal(new[] { "key", "Hello, world", "say", "a \"b\" c", "two" + Environment.NewLine + "lines", "last", "next", "three" + Environment.NewLine + "lines" }, fields);
         }
 
         private static Color32 Pixel(Texture2D texture, int x, int y)
