@@ -41,7 +41,8 @@ namespace MindMap.Tests
         {
             var scene = StartApp();
             string path = Path.Combine(MapsFolder, "layout.mindmapar");
-            File.WriteAllText(path, LayoutMap.Replace("</map>", "<node ID=\"s\" TEXT=\"Second\" DESIRED_POSITIONS=\"0;0;0.2\" /></map>"));
+            File.WriteAllText(path, LayoutMap.Replace("</map>", "<node ID=\"s\" TEXT=\"Second\" DESIRED_POSITIONS=\"0;0;0.2\" />" +
+                "<node ID=\"t\" TEXT=\"Third\" DESIRED_POSITIONS=\"40;0;0,5\" /></map>"));
             var layout = scene.Get<MindMapLayoutManager>();
 
             scene.Get<MindMapManager>().OpenMap(path);
@@ -69,6 +70,8 @@ namespace MindMap.Tests
             // A second tree's root placed overlapping the first: the two push apart until the colliding threshold.
             Transform first = layout.GetNodeCore("r").transform, second = layout.GetNodeCore("s").transform;
             Assert.Equal(0.2f, Vector3.Distance(first.position, second.position), 3);
+            // A position written with a decimal comma reads the same.
+            Assert.Equal(0.5f, layout.GetNodeCore("t").transform.position.z - first.position.z, 3);
             Frames(30);
             Assert.True(first.position.z < 0f && second.position.z > 0.2f && Vector3.Distance(first.position, second.position) >= 0.5f);
         }
