@@ -243,8 +243,13 @@ namespace MindMap.Tests
             var image = Path.Combine(DataFolder, "tent.png");
             var pixels = new Texture2D(2, 2);
             File.WriteAllBytes(image, pixels.EncodeToPNG());
+            // Another image of the same file name, from another folder.
+            var other = Path.Combine(Directory.CreateDirectory(Path.Combine(DataFolder, "other")).FullName, "tent.png");
+            File.WriteAllBytes(other, new Texture2D(3, 1).EncodeToPNG());
             var withImage = TripMap.Replace("<node ID=\"4\" TEXT=\"Tent\" />",
-                "<node ID=\"4\" TEXT=\"Tent\"><image FILE_PATH=\"" + image + "\" CROP_X=\"0\" CROP_Y=\"0\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" /></node>");
+                "<node ID=\"4\" TEXT=\"Tent\"><image FILE_PATH=\"" + image + "\" CROP_X=\"0\" CROP_Y=\"0\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" /></node>")
+                .Replace("<node ID=\"3\" TEXT=\"Route\">",
+                "<node ID=\"3\" TEXT=\"Route\"><image FILE_PATH=\"" + other + "\" CROP_X=\"0\" CROP_Y=\"0\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" />");
             var scene = StartAppWithMaps(("trip.mindmapar", withImage), ("plain.mindmapar", FreeMindMap.Replace("<map version=\"1.0.1\">", "<map version=\"1.0\" name=\"Plain\">")));
 
             var native = File.ReadAllText(Share(scene, "Trip", 0));
@@ -254,6 +259,8 @@ namespace MindMap.Tests
             var embedded = File.ReadAllText(Share(scene, "Trip", 1));
             Assert.Contains("<image_resource SIZE=\"" + new FileInfo(image).Length + "\" FILE_PATH=\"tent.png\">" + Convert.ToBase64String(File.ReadAllBytes(image)), embedded);
             Assert.Contains("FILE_PATH=\"tent.png\" CROP_X", embedded);
+            Assert.Contains("FILE_PATH=\"tent_2.png\">" + Convert.ToBase64String(File.ReadAllBytes(other)), embedded);
+            Assert.Contains("FILE_PATH=\"tent_2.png\" CROP_X", embedded);
             Assert.DoesNotContain("image_resource", File.ReadAllText(Share(scene, "Plain", 1)));
 
             var freeMind = File.ReadAllText(Share(scene, "Trip", 2));
