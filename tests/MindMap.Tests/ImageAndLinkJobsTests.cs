@@ -59,6 +59,14 @@ namespace MindMap.Tests
             Assert.Equal(new[] { 0.5f, 0.5f, 200f / 900f, 200f / 450f },
                 new[] { node.ImageData.CropX, node.ImageData.CropY, node.ImageData.CropWidth, node.ImageData.CropHeight });
 
+            // A load started without a callback still answers a second request for the same image.
+            server.Files["/second.png"] = Picture(8, 8);
+            var importer = scene.Get<ImportImageManager>();
+            importer.RequestUrlImageImport(server.Url + "second.png", null);
+            ImportImageRequest second = null;
+            importer.RequestUrlImageImport(server.Url + "second.png", request => second = request);
+            RunUntil(() => second != null);
+
             Input.QueueKeyDown(KeyCode.Escape);
             RunUntil(() => scene.MenusManager.CurrentMenu is MindMapsListMenu);
             server.Dispose();
@@ -231,12 +239,16 @@ namespace MindMap.Tests
             server.Files["/site.ico"] = Ico(32);
             server.Files["/icon.png"] = Picture(24, 24);
             server.Files["/favicon.ico"] = Ico(16);
+            server.Files["/bad.html"] = Encoding.UTF8.GetBytes("<html><head><link rel=\"icon\" href=\"/bad.ico\"></head></html>");
+            server.Files["/bad.ico"] = new byte[] { 0, 0, 1, 0, 0, 0 };
             StartApp();
 
             Assert.Equal(32, ImportFavicon(server.Url + "ico.html").width);
             Assert.Equal(24, ImportFavicon(server.Url + "png.html").width);
             Assert.Equal(16, ImportFavicon(server.Url + "plain.html").width);
             Assert.Equal(new[] { "/ico.html", "/site.ico", "/png.html", "/icon.png", "/plain.html", "/favicon.ico" }, server.Requests);
+            // A linked icon that holds no image falls back to the site's root icon.
+            Assert.Equal(16, ImportFavicon(server.Url + "bad.html").width);
 
             // The next request is answered from the cache at once; after a restart the icon comes from the disk cache.
             server.Requests.Clear();
