@@ -141,7 +141,9 @@ namespace MindMap.Tests
             var afterPan = camera.position;
             TwoFingers(new Vector2(440, 960), new Vector2(-200, 0), new Vector2(640, 960), new Vector2(200, 0), 10);
             Frames(200);
-            Assert.True(camera.position.z > afterPan.z + 0.5f);
+            // Once the fingers have moved 0.2 inch, each of the last six frames moves the camera's goal
+            // once by their 40 pixels at 420 dpi and 5 units per inch; the camera eases towards it.
+            Assert.InRange(camera.position.z - afterPan.z, 0.5f, 6 * 40f / 420f * 5f);
 
             var tree = Root(scene).Tree.CachedTransform;
             var rotation = tree.rotation;
