@@ -89,7 +89,9 @@ namespace MindMap.Tests
                 .Where(m => m.DisplayGraphics).Select(m => Mathf.Round(m.transform.rotation.eulerAngles.z)).ToArray();
             Transform camera = scene.Camera.transform;
 
-            // The map has opened centred on the left root; each press centres the next root.
+            // The map has opened centred on the left root, the right tree off screen; each press centres the next root.
+            Frames(10);
+            Assert.Equal(new[] { 270f }, arrows());
             Click(editView, "_calibrateRotationButton");
             RunUntil(() => camera.position.x > 59.5f);
             Frames(10);
