@@ -110,7 +110,7 @@ namespace Scripts.Input
         }
 
         /// <summary>
-        /// The hit with the largest depth counts as the top element. An empty result leaves the top
+        /// The hit with the largest depth on the topmost canvas counts as the top element. An empty result leaves the top
         /// element null, so comparing it with a real object gives false.
         /// </summary>
         public void CacheDragRaycast(DragEventData eventData)
@@ -133,7 +133,8 @@ namespace Scripts.Input
             RaycastResult maxDepthRaycastResult = _cachedDragRaycastResults[0];
             foreach (RaycastResult raycastResult in _cachedDragRaycastResults)
             {
-                if (maxDepthRaycastResult.depth < raycastResult.depth)
+                if (raycastResult.module == maxDepthRaycastResult.module && raycastResult.sortingLayer == maxDepthRaycastResult.sortingLayer
+                    && raycastResult.sortingOrder == maxDepthRaycastResult.sortingOrder && maxDepthRaycastResult.depth < raycastResult.depth)
                 {
                     maxDepthRaycastResult = raycastResult;
                 }
@@ -194,7 +195,8 @@ namespace Scripts.Input
             RaycastResult maxDepthRaycastResult = _cachedPressRaycastResults[0];
             foreach (RaycastResult raycastResult in _cachedPressRaycastResults)
             {
-                if (maxDepthRaycastResult.depth < raycastResult.depth)
+                if (raycastResult.module == maxDepthRaycastResult.module && raycastResult.sortingLayer == maxDepthRaycastResult.sortingLayer
+                    && raycastResult.sortingOrder == maxDepthRaycastResult.sortingOrder && maxDepthRaycastResult.depth < raycastResult.depth)
                 {
                     maxDepthRaycastResult = raycastResult;
                 }
