@@ -215,7 +215,7 @@ namespace Scripts.UI.Popups
 				float viewRatio = rect.y / rect.x;
 				float ratio = Mathf.Min(imageRatio, viewRatio);
 
-				scrollSize = new Vector2(rect.x * Mathf.Min(1, 1 - (imageRatio - viewRatio)), rect.x * ratio);
+				scrollSize = new Vector2(rect.x * ratio / imageRatio, rect.x * ratio);
 
 				_scrollRectTransform.SetSize(scrollSize);
 			}
@@ -225,7 +225,7 @@ namespace Scripts.UI.Popups
 				float viewRatio = rect.x / rect.y;
 				float ratio = Mathf.Min(imageRatio, viewRatio);
 
-				scrollSize = new Vector2(rect.y * ratio, rect.y * Mathf.Min(1, 1 - (imageRatio - viewRatio)));
+				scrollSize = new Vector2(rect.y * ratio, rect.y * ratio / imageRatio);
 
 				_scrollRectTransform.SetSize(scrollSize);
 			}
