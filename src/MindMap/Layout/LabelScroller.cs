@@ -110,7 +110,7 @@ namespace Scripts.MindMap.Layout
             // is always processed.
             lastCharInfo.vertexIndex = -1;
 
-            for (int i = 0; i < _textToScroll.textInfo.characterInfo.Length; i++)
+            for (int i = 0; i < _textToScroll.textInfo.characterCount; i++)
             {
                 TMP_CharacterInfo charInfo = _textToScroll.textInfo.characterInfo[i];
                 // Characters that share a vertexIndex with the one before share a quad, so
