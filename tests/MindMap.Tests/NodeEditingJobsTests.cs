@@ -160,6 +160,16 @@ namespace MindMap.Tests
             Assert.Equal("B", (string)SavedNode("A1").Parent.Attribute("TEXT"));
             UndoRedo(scene, () => Assert.Equal("2", Layout(scene).GetNode("3").Parent.ID), () => Assert.Equal("4", Layout(scene).GetNode("3").Parent.ID));
 
+            // A node marked cut that an undo removes leaves copying working.
+            var before = Layout(scene).GetNode("2").DirectChildren.Select(c => c.ID).ToList();
+            NodeMenu(scene, "4", "node_radial_popup_copy");
+            NodeMenu(scene, "2", "node_radial_popup_paste");
+            NodeMenu(scene, Layout(scene).GetNode("2").DirectChildren.Single(c => !before.Contains(c.ID)).ID, "node_radial_popup_cut");
+            MainMenu(scene, "mind_map_popup_undo");
+            NodeMenu(scene, "3", "node_radial_popup_copy");
+            NodeMenu(scene, "2", "node_radial_popup_paste");
+            Assert.Single(Layout(scene).GetNode("2").DirectChildren, c => c.Text == "A1");
+
             NodeMenu(scene, "2", "node_radial_popup_copy");
             MainMenu(scene, "mind_map_popup_paste_root");
             var root = Layout(scene).RootNodes.Last();
