@@ -149,7 +149,16 @@ namespace MindMap.Tests
             Assert.True(Field<Animator>(menuView, "_animator").IsTriggerSet("OpenTagsTab"));
             var confirm = Field<Button>(tabView, "_confirmButton");
             Assert.False(confirm.interactable);
+            // A typed tag name selects the tag as a press on it does.
+            var newTag = Field<InputFieldWithCustomKeyboard>(tabView, "_newTagInputField");
+            newTag.Select();
+            newTag.text = "fur";
+            EventSystem.current.SetSelectedGameObject(null);
+            Frames(1);
+            Assert.True(confirm.interactable);
             var furItem = Field<System.Collections.Generic.Dictionary<string, TagItem>>(tabView, "_tagItems")["fur"];
+            Field<Button>(furItem, "_button").onClick.Invoke();
+            Assert.False(confirm.interactable);
             Field<Button>(furItem, "_button").onClick.Invoke();
             Assert.True(confirm.interactable);
             confirm.onClick.Invoke();
