@@ -216,6 +216,7 @@ namespace MindMap.Tests
         public void FirstRunOpensANewMapAndWalksTheTutorialOnce()
         {
             PlayerPrefs.SetInt("FirstTimeFlowTimes", 0);
+            PlayerPrefs.SetInt("IsMotionTrackingEnabled", 0);
             try
             {
                 var scene = StartApp();
@@ -234,6 +235,8 @@ namespace MindMap.Tests
                 Click(radial.View, "_showHelpButton");
                 Click(panels[1], "_continueButton");
                 Assert.True(panels[2].gameObject.activeInHierarchy);
+                // The tap step turned motion tracking off for a while; the user's setting, off, stays.
+                Assert.False(Field<Scripts.ARCoreExtensions.ARCoreDeviceMotionTracker>(scene.Get<Scripts.Utils.ARCore.ARCoreManager>(), "_motionTracker").IsMotionTrackingEnabled);
                 Frames(30);
                 TwoFingers(new Vector2(440, 960), new Vector2(300, 0), new Vector2(640, 960), new Vector2(300, 0), 10);
                 Assert.True(panels[3].gameObject.activeInHierarchy);
@@ -251,6 +254,7 @@ namespace MindMap.Tests
             finally
             {
                 PlayerPrefs.SetInt("FirstTimeFlowTimes", 1);
+                PlayerPrefs.DeleteKey("IsMotionTrackingEnabled");
             }
         }
     
