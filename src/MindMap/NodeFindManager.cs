@@ -66,6 +66,7 @@ namespace Scripts.MindMap
             }
             else if(_isMindMapChanged)
             {
+                ClearCurrentSelectedTextVisual();
                 DisableVisuals();
                 Search(key);
             }
