@@ -122,6 +122,19 @@ namespace MindMap.Tests
             Assert.Equal("lynx cat|cat bird", cats.Text + "|" + birdCat.Text);
             commander.Redo();
             Assert.Equal("lynx lynx|lynx bird", cats.Text + "|" + birdCat.Text);
+
+            // An edit takes away the selected third match: Replace starts again from the first.
+            Field<InputFieldWithCustomKeyboard>(tab, "_findTextInput").text = "lynx";
+            Field<InputFieldWithCustomKeyboard>(tab, "_replaceTextInput").text = "cat";
+            for (var i = 0; i < 3; i++)
+            {
+                Field<Button>(tab, "_findButton").onClick.Invoke();
+            }
+            commander.Execute(new ReplaceInNodeTextCommand(birdCat.ID, "lynx bird", "bird"));
+            Field<Button>(tab, "_replaceButton").onClick.Invoke();
+            Assert.Equal("lynx lynx|bird", cats.Text + "|" + birdCat.Text);
+            Field<Button>(tab, "_replaceButton").onClick.Invoke();
+            Assert.Equal("cat lynx|bird", cats.Text + "|" + birdCat.Text);
         }
 
         [Fact]
