@@ -125,70 +125,69 @@ public class ARMMSerializer : MindMapSerializerBase
 
         try
         {
-        while (Reader.Read())
-        {
-            switch (Reader.NodeType)
+            while (Reader.Read())
             {
-                case XmlNodeType.Element:
-                    switch (Reader.Name)
-                    {
-                        case MapElement:
-                            if (mapOpenedFound)
-                            {
-                                return false;
-                            }
+                switch (Reader.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        switch (Reader.Name)
+                        {
+                            case MapElement:
+                                if (mapOpenedFound)
+                                {
+                                    return false;
+                                }
 
-                            // Missing or unparsable format yields -1, which is treated as
-                            // compatible rather than as a mismatch.
-                            int fileFormat = DeserializeIntAttribute(FileFormatAttribute, -1);
-                            if (fileFormat != -1 &&
-                                fileFormat != (int)SupportedFileFormat)
-                            {
-                                return false;
-                            }
+                                // Missing or unparsable format yields -1, which is treated as
+                                // compatible rather than as a mismatch.
+                                int fileFormat = DeserializeIntAttribute(FileFormatAttribute, -1);
+                                if (fileFormat != -1 &&
+                                    fileFormat != (int)SupportedFileFormat)
+                                {
+                                    return false;
+                                }
 
-                            mapOpenedFound = true;
-                            break;
+                                mapOpenedFound = true;
+                                break;
 
-                        default:
-                            if (!mapOpenedFound)
-                            {
-                                return false;
-                            }
+                            default:
+                                if (!mapOpenedFound)
+                                {
+                                    return false;
+                                }
 
-                            if (mapClosedFound)
-                            {
-                                return false;
-                            }
+                                if (mapClosedFound)
+                                {
+                                    return false;
+                                }
 
-                            break;
-                    }
-                    break;
+                                break;
+                        }
+                        break;
 
-                case XmlNodeType.EndElement:
-                    switch (Reader.Name)
-                    {
-                        case MapElement:
-                            if (!mapOpenedFound)
-                            {
-                                return false;
-                            }
+                    case XmlNodeType.EndElement:
+                        switch (Reader.Name)
+                        {
+                            case MapElement:
+                                if (!mapOpenedFound)
+                                {
+                                    return false;
+                                }
 
-                            mapClosedFound = true;
-                            break;
+                                mapClosedFound = true;
+                                break;
 
-                        default:
-                            if (!mapOpenedFound || mapClosedFound)
-                            {
-                                return false;
-                            }
+                            default:
+                                if (!mapOpenedFound || mapClosedFound)
+                                {
+                                    return false;
+                                }
 
-                            break;
-                    }
-                    break;
+                                break;
+                        }
+                        break;
+                }
             }
-        }
-
         }
         catch (XmlException)
         {

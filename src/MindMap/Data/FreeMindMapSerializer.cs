@@ -82,66 +82,66 @@ namespace Scripts.MindMap.Data
 
 			try
 			{
-			while (reader.Read())
-			{
-				switch (reader.NodeType)
+				while (reader.Read())
 				{
-					case XmlNodeType.Element:
+					switch (reader.NodeType)
 					{
-						switch (reader.Name)
+						case XmlNodeType.Element:
 						{
-							case MAP_ELEMENT:
+							switch (reader.Name)
 							{
-								if (mapElementAlreadyExists)
-									return false;
+								case MAP_ELEMENT:
+								{
+									if (mapElementAlreadyExists)
+										return false;
 
-								mapElementAlreadyExists = true;
+									mapElementAlreadyExists = true;
 
-								break;
+									break;
+								}
+
+								default:
+								{
+									if (!mapElementAlreadyExists)
+										return false;
+
+									if (isMapElementClosed)
+										return false;
+
+									break;
+								}
 							}
 
-							default:
-							{
-								if (!mapElementAlreadyExists)
-									return false;
-
-								if (isMapElementClosed)
-									return false;
-
-								break;
-							}
+							break;
 						}
 
-						break;
-					}
-
-					case XmlNodeType.EndElement:
-					{
-						switch (reader.Name)
+						case XmlNodeType.EndElement:
 						{
-							case MAP_ELEMENT:
+							switch (reader.Name)
 							{
-								if (!mapElementAlreadyExists)
-									return false;
+								case MAP_ELEMENT:
+								{
+									if (!mapElementAlreadyExists)
+										return false;
 
-								isMapElementClosed = true;
+									isMapElementClosed = true;
 
-								break;
+									break;
+								}
+
+								default:
+								{
+									if (!mapElementAlreadyExists || isMapElementClosed)
+										return false;
+
+									break;
+								}
 							}
 
-							default:
-							{
-								if (!mapElementAlreadyExists || isMapElementClosed)
-									return false;
-
-								break;
-							}
+							break;
 						}
-
-						break;
 					}
 				}
-			}
 			}
 			catch (XmlException)
 			{
