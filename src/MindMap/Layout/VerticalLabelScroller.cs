@@ -86,7 +86,7 @@ namespace Scripts.MindMap.Layout
             lastChar.vertexIndex = -1;
             int lastIndex = -1;
             float lastCharHeight = -1;
-            float bottomY = 0;
+            float lineTopY = 0;
 
             for (int i = 0; i < _textToScroll.textInfo.characterCount; i++)
             {
@@ -114,9 +114,9 @@ namespace Scripts.MindMap.Layout
                 if (characterInfo.lineNumber != lastIndex)
                 {
                     lastIndex = characterInfo.lineNumber;
-                    var topY = vertices[index].y;
-                    bottomY = vertices[index + 1].y;
-                    lastCharHeight = topY - bottomY;
+                    var lineBottomY = vertices[index].y;
+                    lineTopY = vertices[index + 1].y;
+                    lastCharHeight = lineBottomY - lineTopY;
                 }
 
                 int upThreshold = 0;
@@ -124,8 +124,8 @@ namespace Scripts.MindMap.Layout
 
                 // Fraction of the character height below the top edge; a line straddling it
                 // halfway gets alpha 0.5.
-                float topAlpha = 1f - Mathf.Clamp01((_containerTopY - bottomY + upThreshold) / lastCharHeight);
-                float bottomAlpha = Mathf.Clamp01((_containerBottomY - bottomY - downThreshold) / lastCharHeight);
+                float topAlpha = 1f - Mathf.Clamp01((_containerTopY - lineTopY + upThreshold) / lastCharHeight);
+                float bottomAlpha = Mathf.Clamp01((_containerBottomY - lineTopY - downThreshold) / lastCharHeight);
                 byte textAlpha = (byte) (_nodeLabel.Alpha * topAlpha * bottomAlpha * 255);
                 colors[index].a = textAlpha;
                 colors[index + 1].a = textAlpha;
