@@ -134,7 +134,7 @@ namespace Scripts.MindMap.Layout
 		}
 
 		/// <summary>
-		/// Shrinks the volume to a thin slab for one frame, then restores the real clip planes, so
+		/// Shrinks the volume to a thin slab for one physics step, then restores the real clip planes, so
 		/// colliders leave and re-enter and the visible trees are counted again from an empty
 		/// dictionary.
 		/// </summary>
