@@ -182,12 +182,14 @@ namespace MindMap.Tests
                 return "<image FILE_PATH=\"" + path + "\" CROP_X=\"0.5\" CROP_Y=\"0.5\" CROP_WIDTH=\"1\" CROP_HEIGHT=\"1\" />";
             }).ToArray();
             var scene = StartAppWithMaps(("pictures.mindmapar", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<map version=\"1.0\" name=\"Pictures\">" +
-                "<node ID=\"1\" TEXT=\"Root\">" + images[0] + "<node ID=\"2\" TEXT=\"A\">" + images[1] + "</node></node></map>"));
+                "<node ID=\"1\" TEXT=\"Root\">" + images[0] + "<node ID=\"2\" TEXT=\"A\">" + images[1] +
+                "<arrowlink DESTINATION=\"1\" SOURCE=\"2\" ID=\"arrow1\" /></node></node></map>"));
             Android.BillingManager.MakePurchase("premium_features");
             OpenListedMap(scene, "Pictures");
             Func<string, int> shownWidth = text => UnityEngine.Object.FindObjectsOfType<NodeImage>(false)
                 .SingleOrDefault(i => i.GetComponentInParent<NodeCore>().Node.Text == text)?.ImageRenderer.material.mainTexture?.width ?? 0;
             RunUntil(() => shownWidth("Root") == 40 && shownWidth("A") == 20);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ArrowView>(false));
 
             OpenRadialMenu(scene, "A");
             ClickRadialButton(scene, "node_radial_popup_image_node");
@@ -198,6 +200,8 @@ namespace MindMap.Tests
             Frames(2);
             Assert.Equal(0, shownWidth("A"));
             Assert.Equal(40, shownWidth("Root"));
+            // The arrow from the node stays.
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ArrowView>(false));
         }
 
         [Fact]

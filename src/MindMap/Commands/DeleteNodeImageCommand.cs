@@ -32,9 +32,12 @@ namespace Scripts.MindMap.Commands
             LayoutNode node = _layoutManager.GetNode(_nodeBeforeDeleteState.ID);
             
             _layoutManager.DeleteNodeImage(node);
-            // Visuals are rebuilt after the data change so the node is redrawn without its image.
+            // Visuals are rebuilt after the data change so the node is redrawn without its image,
+            // with its arrows and the layout of its new size.
             _layoutManager.DeleteLayoutVisuals(node);
             _layoutManager.CreateLayoutVisuals(node);
+            _layoutManager.CreateArrowsLayoutVisuals(node);
+            _layoutManager.UpdateLayout();
         }
     }
 }
