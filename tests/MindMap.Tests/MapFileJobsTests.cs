@@ -275,9 +275,12 @@ namespace MindMap.Tests
             {
                 document = reader.ReadToEnd();
             }
-            var texts = System.Xml.Linq.XDocument.Parse(document).Descendants().Where(e => e.Name.LocalName == "t").Select(e => e.Value).ToArray();
+            var elements = System.Xml.Linq.XDocument.Parse(document).Descendants().ToArray();
+            var texts = elements.Where(e => e.Name.LocalName == "t").Select(e => e.Value).ToArray();
             // Titles in tree order, each followed by its memo, hyperlinks and tags.
             Assert.Equal(new[] { "Trip", "Summer holiday", "travel", "Packing", "http://127.0.0.1/tips", "Tent", "Route" }, texts);
+            // A paragraph style holds no run properties; those stand beside it in the paragraph properties.
+            Assert.All(elements.Where(e => e.Name.LocalName == "pStyle"), e => Assert.False(e.HasElements));
         }
 
         /// <summary>Shares the listed map in the share menu's option of that order; returns the shared file.</summary>

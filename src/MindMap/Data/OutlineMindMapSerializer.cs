@@ -244,17 +244,14 @@ namespace Scripts.MindMap.Data
 
                 writer.WriteStartElement(ElementParagraphProperties);
 
-                // Unlike the other writers, this pStyle is not closed before rPr. rPr nests inside
-                // pStyle, and the following EndElement closes pStyle.
                 writer.WriteStartElement(ElementParagraphStyle);
                 writer.WriteAttributeString("w:val", "ListParagraph");
+                writer.WriteEndElement();
 
                 writer.WriteStartElement(ElementRunProperties);
                 WriteRunFonts(writer);
                 writer.WriteStartElement("w:b");
                 writer.WriteEndElement();
-                writer.WriteEndElement();
-
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("w:numPr");
