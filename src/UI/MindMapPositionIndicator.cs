@@ -88,7 +88,7 @@ namespace Scripts.UI
                 // This assumes every invisible tree has an indicator; the tree-invisible handler
                 // adds one when it is missing.
                 var indicator = _activeIndicators[treeData.RootNodeId];
-                var worldPosition = treeData.Root.LocalLayoutPosition;
+                var worldPosition = _mindMapLayoutManager.GetNodeCore(treeData.RootNodeId).CachedTransform.position;
                 var mainCamera = _mindMapCamera.CachedCamera;
                 // The root position is projected with the camera to get viewport coordinates,
                 // where 0 to 1 is on screen.
